@@ -1,0 +1,82 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
+
+namespace XNACommon
+{
+    public class XNAAlignedQuad
+    {
+        GraphicsDeviceManager mGraphics;
+        XNARenderProperties mRenderProperties;
+        Texture2D mTexture;
+        Effect mTexturedQuad;
+        VertexPositionTexture[] quadVerts;
+
+        public Vector4 mCol;
+
+        public XNAAlignedQuad(XNARenderProperties lRenderProperties, GraphicsDeviceManager lGraphics)
+        {
+            mRenderProperties = lRenderProperties;
+            mGraphics = lGraphics;
+
+            quadVerts = new VertexPositionTexture[6];
+            mCol = new Vector4(1, 1, 1, 1);
+        }
+        public void Init(Texture2D lTexture, Effect lTexturedQuadEffect)
+        {
+            mTexture = lTexture;
+            mTexturedQuad = lTexturedQuadEffect;
+        }
+        public void Setup(Vector3 lStartPos, Vector3 lEndPos, float lWidth)
+        {
+
+            /** Render the quad
+		        /1-----2/
+		        |/|	 /|
+		        |0-----3|
+	        */
+            float mMinX = -lWidth;
+            float mMaxX = lWidth;
+            float mStartX = lStartPos.X;
+            float mStartZ = lStartPos.Z;
+            float mEndX = lEndPos.X;
+            float mEndZ = lEndPos.Z;
+
+
+            quadVerts[(int)0] = new VertexPositionTexture(new Vector3(mStartX, mMinX, mStartZ), new Vector2(1, 0));
+            quadVerts[(int)1] = new VertexPositionTexture(new Vector3(mStartX, mMaxX, mStartZ), new Vector2(0, 0));
+            quadVerts[(int)2] = new VertexPositionTexture(new Vector3(mEndX, mMaxX, mEndZ), new Vector2(0, 1));
+            quadVerts[(int)3] = new VertexPositionTexture(new Vector3(mEndX, mMaxX, mEndZ), new Vector2(0, 1));
+            quadVerts[(int)4] = new VertexPositionTexture(new Vector3(mEndX, mMinX, mEndZ), new Vector2(1, 1));
+            quadVerts[(int)5] = new VertexPositionTexture(new Vector3(mStartX, mMinX, mStartZ), new Vector2(1, 0));
+        }
+        public void Render()
+        {
+            mGraphics.GraphicsDevice.RenderState.CullMode = CullMode.None;
+
+            mTexturedQuad.Parameters["xWVPMatrix"].SetValue(mRenderProperties.WVPMatrix);
+	        mTexturedQuad.Parameters["xSpriteTexture"].SetValue(mTexture);
+            mTexturedQuad.Parameters["xColour"].SetValue(mCol);
+
+	        mGraphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+    
+	        mTexturedQuad.Begin();
+            foreach (EffectPass pass in mTexturedQuad.CurrentTechnique.Passes)
+            {
+                pass.Begin();
+                VertexDeclaration vertexDeclaration = new VertexDeclaration(mGraphics.GraphicsDevice, VertexPositionTexture.VertexElements);
+                mGraphics.GraphicsDevice.VertexDeclaration = vertexDeclaration;
+                mGraphics.GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.TriangleList, quadVerts, 0, 2);
+                pass.End();
+            }
+	        mTexturedQuad.End();
+
+            mGraphics.GraphicsDevice.RenderState.CullMode = CullMode.CullCounterClockwiseFace;
+        	mGraphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+        }
+    }
+}
