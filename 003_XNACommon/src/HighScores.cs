@@ -60,7 +60,7 @@ namespace XNACommon
 
             game.Exiting += (sender, args ) => {
                 if ( mScoreUpdateThread != null ) {
-                    mScoreUpdateThread.Abort();
+                    mScoreUpdateThread.IsBackground = true;
                 }
             } ;
 

@@ -37,7 +37,7 @@ namespace XNACommon
             maModels = new Model[V_NUM_MODELS];
             for (int i = 0; i < V_NUM_MODELS; ++i)
             {
-                maModels[i] = new Model();
+                maModels[i] = null;
             }
 
             mRand = new System.Random();

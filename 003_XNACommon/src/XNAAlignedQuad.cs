@@ -68,7 +68,7 @@ namespace XNACommon
             foreach (EffectPass pass in mTexturedQuad.CurrentTechnique.Passes)
             {
                 pass.Begin();
-                VertexDeclaration vertexDeclaration = new VertexDeclaration(mGraphics.GraphicsDevice, VertexPositionTexture.VertexElements);
+                VertexDeclaration vertexDeclaration = new VertexDeclaration(VertexPositionTexture.VertexElements);
                 mGraphics.GraphicsDevice.VertexDeclaration = vertexDeclaration;
                 mGraphics.GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.TriangleList, quadVerts, 0, 2);
                 pass.End();

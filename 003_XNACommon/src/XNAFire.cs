@@ -88,7 +88,7 @@ namespace XNACommon
             foreach (EffectPass pass in mFireEffect.CurrentTechnique.Passes)
             {
                 pass.Begin();
-                VertexDeclaration vertexDeclaration = new VertexDeclaration(mGraphics.GraphicsDevice, VertexPositionTexture.VertexElements);
+                VertexDeclaration vertexDeclaration = new VertexDeclaration(VertexPositionTexture.VertexElements);
                 mGraphics.GraphicsDevice.VertexDeclaration = vertexDeclaration;
                 mGraphics.GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.TriangleList, fireVertices, 0, 2);
                 pass.End();

@@ -72,7 +72,7 @@ namespace XNACommon.Particles
 
 			try
 			{
-				vertexdecl = new VertexDeclaration( lRenderProperties.mGraphics.GraphicsDevice, particlevertex.elements );
+				vertexdecl = new VertexDeclaration( particlevertex.elements );
 			}
 			catch ( InvalidOperationException e )
 			{

@@ -1,0 +1,12 @@
+#region Using Statements
+using System;
+#endregion
+
+namespace XNACommon
+{
+    public class HighScore
+    {
+        public String Name;
+        public int Score;
+    }
+}

@@ -1,0 +1,26 @@
+// XNA 3.1 enums MonoGame lacks; the extensions in GraphicsExtensions.cs map them to MonoGame's states.
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public enum SpriteBlendMode
+    {
+        None,
+        AlphaBlend,
+        Additive,
+    }
+
+    // Ignored: MonoGame's SpriteBatch never saves device state.
+    public enum SaveStateMode
+    {
+        None,
+    }
+
+    public enum TextureUsage
+    {
+        None,
+    }
+
+    public enum VertexElementMethod
+    {
+        Default,
+    }
+}
