@@ -31,7 +31,7 @@ namespace Easter
 		{
 			mGame = lGame;
 			mTexture = new Texture2D (mGame.graphics.GraphicsDevice, mGame.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth, mGame.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight);
-			mRenderTarget = new RenderTarget2D (mGame.graphics.GraphicsDevice, mGame.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth, mGame.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight, 1, mGame.graphics.GraphicsDevice.PresentationParameters.BackBufferFormat);
+			mRenderTarget = new RenderTarget2D (mGame.graphics.GraphicsDevice, mGame.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth, mGame.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight, false, mGame.graphics.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.Depth24);
 			mnUpdates = 0;
 			mnNumVerts = 4096;
 			mnNumTreeVerts = 1024;
@@ -83,7 +83,7 @@ namespace Easter
 				fZ = yOffs + (f * fLength * 0.42f);
 				xOffs += fXAdvance;
 			}
-			mDeclaration = new VertexDeclaration (mGame.GraphicsDevice, VertexPositionTexture.VertexElements);
+			mDeclaration = new VertexDeclaration (VertexPositionTexture.VertexElements);
 		}
 		void InitTreeVerts ()
 		{
@@ -124,7 +124,7 @@ namespace Easter
 				fZ = yOffs + (f * fLength * 1.42750f);
 				xOffs += fXAdvance;
 			}
-			mDeclaration = new VertexDeclaration (mGame.GraphicsDevice, VertexPositionTexture.VertexElements);
+			mDeclaration = new VertexDeclaration (VertexPositionTexture.VertexElements);
 		}
 		void UpdateClouds ()
 		{

@@ -66,7 +66,7 @@ namespace Easter
                 lPosLeft.X -= 44.0f;
                 lPosRight.X += 44.0f;
 
-                VertexData lBodyVerts = mGame.mRenderObjects.mTurtleWheel;
+                Texture2D lBodyVerts = mGame.mRenderObjects.mTurtleWheel;
                 if ( leType == eEnemyType.SpikerTurtle )
                 {
                     lBodyVerts = mGame.mRenderObjects.mSpikerWheel;
@@ -255,7 +255,7 @@ namespace Easter
             {
                 mSFXLoop.Pan = mBody.mrPan;
                 mSFXLoop.Pitch = ( -1.0f + Math.Abs( mBody.mBody.LinearVelocity.X ) / 1200.0f );
-                mSFXLoop.Volume = mBody.mrVolAtten + mSFXLoop.Pitch * 0.5f + 0.25f;
+                mSFXLoop.Volume = MathHelper.Clamp( mBody.mrVolAtten + mSFXLoop.Pitch * 0.5f + 0.25f, 0.0f, 1.0f );
             }
 
             if ( mnUpdates % 600 == 0 )

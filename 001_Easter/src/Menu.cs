@@ -74,7 +74,7 @@ namespace Easter
         // 
         public void LoadContent()
         {
-            mOverlayTexture=new Texture2D(mGame.GraphicsDevice,1,1,1,TextureUsage.None,SurfaceFormat.Color);
+            mOverlayTexture=new Texture2D(mGame.GraphicsDevice,1,1,false,SurfaceFormat.Color);
 
             Color[] colorData=new Color[1];
             colorData[0]=Color.White;
