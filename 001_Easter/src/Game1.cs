@@ -114,31 +114,32 @@ namespace Easter
         //   113-121  physics objects               123-125  left conveyor, 126-128 right conveyor
         //   129-144  eggs                          146-154  physics objects (boxes, plank)
         //   161-163  PusherTurtle, SpikerTurtle, Bouncer         any other  brick wall
-        // Parts sit on the bottom of their cell. Layer 0 is drawn from mLevelTex behind the parts; RockManager rocks rest on its non-zero tiles.
+        // Parts sit on the bottom of their cell. Layer 0 is drawn from mLevelTex behind the parts; RockManager
+        // takes layer 1's 112-128 as rocks, which fall until layer 0 holds a tile under them.
         void SetTiles()
         {
-            RenderObjects r = mRenderObjects;
-            SetTiles(0, 255, BasicPart.eBasicType.Wall, r.mWall1);
-            SetTiles(2, 2, BasicPart.eBasicType.EggTarget, r.mEggJar);
-            SetTiles(3, 38, BasicPart.eBasicType.Wall, r.mWall1, r.mWall2, r.mWall3, r.mWall4, r.mWall5, r.mWall6, r.mWall8, r.mWall9,
-                r.mWall10, r.mWall11, r.mWall12, r.mWallLeftBevel, r.mWallRightBevel, r.mWallDoubleBevel, r.mWallCornerL, r.mWallCornerR,
-                r.mLeftRamp, r.mRightRamp, r.mSlope1, r.mSlope2, r.mSlope3, r.mSlope4, r.mSlope5, r.mSlope6, r.mSlope7, r.mSlope8,
-                r.mSlopeFull, r.mSlope45_R, r.mSlope45_L, r.mSlope225_L_1, r.mSlope225_L_2, r.mSlope225_R_1, r.mSlope225_R_2,
-                r.mChocolate_Left_Ramp, r.mChocolate_Right_Ramp, r.mChocolate_Wall);
-            SetTiles(40, 45, BasicPart.eBasicType.Ice, r.mIceWall, r.mIceLeftRamp, r.mIceRightRamp, r.mChocolate_Left_Ramp_Ice,
-                r.mChocolate_Right_Ramp_Ice, r.mChocolate_Ice);
+            RenderObjects lR = mRenderObjects;
+            SetTiles(0, 255, BasicPart.eBasicType.Wall, lR.mWall1);
+            SetTiles(2, 2, BasicPart.eBasicType.EggTarget, lR.mEggJar);
+            SetTiles(3, 38, BasicPart.eBasicType.Wall, lR.mWall1, lR.mWall2, lR.mWall3, lR.mWall4, lR.mWall5, lR.mWall6, lR.mWall8, lR.mWall9,
+                lR.mWall10, lR.mWall11, lR.mWall12, lR.mWallLeftBevel, lR.mWallRightBevel, lR.mWallDoubleBevel, lR.mWallCornerL, lR.mWallCornerR,
+                lR.mLeftRamp, lR.mRightRamp, lR.mSlope1, lR.mSlope2, lR.mSlope3, lR.mSlope4, lR.mSlope5, lR.mSlope6, lR.mSlope7, lR.mSlope8,
+                lR.mSlopeFull, lR.mSlope45_R, lR.mSlope45_L, lR.mSlope225_L_1, lR.mSlope225_L_2, lR.mSlope225_R_1, lR.mSlope225_R_2,
+                lR.mChocolate_Left_Ramp, lR.mChocolate_Right_Ramp, lR.mChocolate_Wall);
+            SetTiles(40, 45, BasicPart.eBasicType.Ice, lR.mIceWall, lR.mIceLeftRamp, lR.mIceRightRamp, lR.mChocolate_Left_Ramp_Ice,
+                lR.mChocolate_Right_Ramp_Ice, lR.mChocolate_Ice);
             for (int lI = 0; lI < 4; lI++)
             {
-                SetTiles(50 + lI, 50 + lI, BasicPart.eBasicType.NoBunny + lI, r.mWall1);
+                SetTiles(50 + lI, 50 + lI, BasicPart.eBasicType.NoBunny + lI, lR.mWall1);
             }
-            SetTiles(93, 98, BasicPart.eBasicType.OnFire, r.mHotCoals);
-            SetTiles(113, 121, BasicPart.eBasicType.Rock, r.mRock, r.mRockRound, r.mCupCake, r.mDonut, r.mSwissRoll1, r.mSwissRoll2,
-                r.mSwissRoll3, r.mPlank2_Horiz, r.mPlank4_Horiz);
-            SetTiles(123, 125, BasicPart.eBasicType.LeftConveyor, r.mWall1);
-            SetTiles(126, 128, BasicPart.eBasicType.RightConveyor, r.mWall1);
-            SetTiles(129, 144, BasicPart.eBasicType.Egg, r.mEgg, r.mEggSmall, r.mEggBig, r.mEggSilver, r.mEggSmallSilver, r.mEggGold, r.mEggSmallGold);
-            SetTiles(146, 154, BasicPart.eBasicType.Rock, r.mBox_Ice_Small, r.mBox_Ice_Big, r.mBox_Rubber_Small, r.mBox_Rubber_Big,
-                r.mBox_Wood_Small, r.mBox_Wood_Big, r.mBox_Metal_Small, r.mBox_Metal_Big, r.mPlank2_Vert);
+            SetTiles(93, 98, BasicPart.eBasicType.OnFire, lR.mHotCoals);
+            SetTiles(113, 121, BasicPart.eBasicType.Rock, lR.mRock, lR.mRockRound, lR.mCupCake, lR.mDonut, lR.mSwissRoll1, lR.mSwissRoll2,
+                lR.mSwissRoll3, lR.mPlank2_Horiz, lR.mPlank4_Horiz);
+            SetTiles(123, 125, BasicPart.eBasicType.LeftConveyor, lR.mWall1);
+            SetTiles(126, 128, BasicPart.eBasicType.RightConveyor, lR.mWall1);
+            SetTiles(129, 144, BasicPart.eBasicType.Egg, lR.mEgg, lR.mEggSmall, lR.mEggBig, lR.mEggSilver, lR.mEggSmallSilver, lR.mEggGold, lR.mEggSmallGold);
+            SetTiles(146, 154, BasicPart.eBasicType.Rock, lR.mBox_Ice_Small, lR.mBox_Ice_Big, lR.mBox_Rubber_Small, lR.mBox_Rubber_Big,
+                lR.mBox_Wood_Small, lR.mBox_Wood_Big, lR.mBox_Metal_Small, lR.mBox_Metal_Big, lR.mPlank2_Vert);
         }
 
         void SetTiles(int lnFrom, int lnTo, BasicPart.eBasicType leType, params Texture2D[] laTex)
@@ -195,7 +196,7 @@ namespace Easter
 
         public BasicPart GetFreePart()
         {
-            BasicPart lPart = maParts.Find(p => p.mBody == null);
+            BasicPart lPart = maParts.Find(lP => lP.mBody == null);
             if (lPart == null)
             {
                 lPart = new BasicPart(this);

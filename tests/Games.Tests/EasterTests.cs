@@ -28,10 +28,11 @@ namespace Games.Tests
             }
         }
 
+        // The game is left to the end of the process: once it has played sound, disposing it leaves OpenAL
+        // unable to start again for the games tested after it.
         public void Dispose()
         {
             Microsoft.Xna.Framework.Media.MediaPlayer.Stop();
-            mGame.Dispose();
         }
     }
 
