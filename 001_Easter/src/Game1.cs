@@ -82,6 +82,8 @@ namespace Easter
             mStorageDevice = Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(mActivePlayerIndex, null, null));
             mHighScores = new HighScores(this, "Easter", 2);
             mHighScores.mDevice = mStorageDevice;
+            mHighScores.mbSafeToAccessDisk = true;
+            mHighScores.requestLoad();
             mParticleSystem = new PG2DParticleSystem();
             mParticleSystem.Init(1280f / 720f, Content, spriteBatch, 2048);
             mRenderProperties = new XNARenderProperties(1280f / 720f, Content, graphics);
@@ -280,6 +282,7 @@ namespace Easter
         {
             if (mProgression.Load())
             {
+                mRenderObjects.mStatusString = "";
                 EnterChoose();
                 return;
             }
@@ -425,7 +428,7 @@ namespace Easter
             mrResultsTimer += lrStep;
             if (mrResultsTimer > 4)
             {
-                mProgression.LevelComplete(mnEggsLeft == 0 ? 0 : -1, (int)mrLevelTime, mnScore);
+                mProgression.LevelComplete(mnEggsLeft, (int)mrLevelTime, mnEggsLeft == 0 ? mnScore : 0);
                 EnterChoose();
             }
         }

@@ -1206,13 +1206,13 @@ namespace Easter
                             mnPlayerX++;
                         mbMovedLastFrame = true;
                     }
-                    else if (state.ThumbSticks.Left.Y < -0.5f || Keyboard.GetState().IsKeyDown(Keys.W) || state.IsButtonDown(Buttons.DPadDown))
+                    else if (state.ThumbSticks.Left.Y < -0.5f || Keyboard.GetState().IsKeyDown(Keys.S) || state.IsButtonDown(Buttons.DPadDown))
                     {
                         if (!mbMovedLastFrame)
                             mnPlayerY++;
                         mbMovedLastFrame = true;
                     }
-                    else if (state.ThumbSticks.Left.Y > 0.5f || Keyboard.GetState().IsKeyDown(Keys.S) || state.IsButtonDown(Buttons.DPadUp))
+                    else if (state.ThumbSticks.Left.Y > 0.5f || Keyboard.GetState().IsKeyDown(Keys.W) || state.IsButtonDown(Buttons.DPadUp))
                     {
                         if (!mbMovedLastFrame)
                             mnPlayerY--;

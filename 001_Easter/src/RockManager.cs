@@ -65,6 +65,7 @@ namespace Easter
                     if (lRock.mrFallTimer <= 0)
                     {
                         lRock.meState = Rock.eRockState.eStateStill;
+                        lRock.mPos.Y = (int)(lRock.mPos.Y / 128f + 0.5f) * 128;
                     }
                     break;
             }

@@ -13,14 +13,4 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         None,
     }
-
-    public enum TextureUsage
-    {
-        None,
-    }
-
-    public enum VertexElementMethod
-    {
-        Default,
-    }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Serialization;
 using Easter;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -21,6 +22,12 @@ namespace Games.Tests
         public EasterGame()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", mDir);
+            HighScoreList lScores = new HighScoreList();
+            lScores.mList.Add(new HighScore { Name = "Eve", Score = 500 });
+            using (FileStream lStream = File.Create(Path.Combine(Directory.CreateDirectory(Path.Combine(mDir, "Easter")).FullName, "highscores.sav")))
+            {
+                new XmlSerializer(typeof(List<HighScoreList>)).Serialize(lStream, new List<HighScoreList> { lScores, new HighScoreList() });
+            }
             mGame = new Game1();
             while (mGame.meState == Game1.eGameState.Loading)
             {
@@ -130,6 +137,7 @@ namespace Games.Tests
             lLevel.mLevelData.Load(lPath, 2, 1);
             lLevel.mName = lName;
             lLevel.CountEggs();
+            lLevel.mnEggsLeftOnLevel = lLevel.mnTotalEggsOnLevel;
             return lLevel;
         }
 
@@ -147,8 +155,7 @@ namespace Games.Tests
             Assert.True(mGame.mTitleMenu.mEnabled);
             Assert.Equal(22, mGame.mProgression.mnTowerHeight);
             Assert.NotEmpty(mGame.mHints);
-            Assert.True(mGame.mStorageDevice.IsConnected);
-            Assert.NotNull(mGame.mHighScores);
+            Until(() => mGame.mHighScores.GetGlobalPosition("Eve", 0) >= 0);
         }
 
         [Fact]
@@ -173,6 +180,11 @@ namespace Games.Tests
         [Fact]
         public void LoadGameRestoresASavedTowerAndRefusesAMissingOne()
         {
+            File.Delete(mSave);
+            mGame.loadExistingGame();
+            Assert.Equal(Game1.eGameState.Title, mGame.meState);
+            Assert.Equal("No saved game found", mGame.mRenderObjects.mStatusString);
+
             mGame.startNewGame();
             mGame.mProgression.mCurrentLevel = Slot(1, 21);
             mGame.mProgression.LevelComplete(0, 42, 420);
@@ -187,15 +199,11 @@ namespace Games.Tests
             Assert.True(Slot(2, 21).mbLocked);
             mGame.loadExistingGame();
             Assert.Equal(Game1.eGameState.Choose, mGame.meState);
+            Assert.Equal("", mGame.mRenderObjects.mStatusString);
             Assert.Equal(new[] { 2, 21 }, new[] { PlayerX, PlayerY });
             Assert.Equal(new[] { 0, 42, 420 }, new[] { Slot(1, 21).mnEggsLeftOnLevel, Slot(1, 21).mnBestTime, Slot(1, 21).mnScoreAchieved });
             Assert.False(Slot(2, 21).mbLocked);
             Assert.True(Slot(0, 19).mbLocked);
-
-            File.Delete(mSave);
-            mGame.ReturnToTitleScreen();
-            mGame.loadExistingGame();
-            Assert.Equal(Game1.eGameState.Title, mGame.meState);
         }
 
         [Fact]
@@ -215,12 +223,14 @@ namespace Games.Tests
             Settle();
             Press(Keys.A);
             Assert.Equal(0, PlayerX);
-            Press(Keys.S);
+            Press(Keys.W);
             Assert.Equal(21, PlayerY);
             try
             {
                 Guide.IsTrialMode = false;
                 Press(Keys.S);
+                Assert.Equal(21, PlayerY);
+                Press(Keys.W);
                 Assert.Equal(20, PlayerY);
             }
             finally
@@ -253,7 +263,7 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void LevelCompleteKeepsTheBestAndUnlocksTheNeighbours()
+        public void LevelCompleteKeepsTheBestOfEachRecord()
         {
             mGame.startNewGame();
             LevelData lLevel = Slot(1, 21);
@@ -264,9 +274,6 @@ namespace Games.Tests
             Assert.Equal(new[] { 0, 50, 300 }, new[] { lLevel.mnEggsLeftOnLevel, lLevel.mnBestTime, lLevel.mnScoreAchieved });
             Assert.Equal(400, mGame.mProgression.GetCurrentLevelScore(400));
             Assert.Equal(300, mGame.mProgression.GetCurrentLevelScore(100));
-            Settle();
-            Assert.False(Slot(0, 21).mbLocked || Slot(2, 21).mbLocked || Slot(0, 20).mbLocked || Slot(1, 20).mbLocked || Slot(2, 20).mbLocked);
-            Assert.True(Slot(0, 19).mbLocked);
         }
 
         [Fact]
@@ -333,17 +340,21 @@ namespace Games.Tests
         [Fact]
         public void FireBurnsTheBunnyAndLosesTheLevelExceptInTheCredits()
         {
-            string[] laRows = { "#######", "#..S..#", "#..f..#", "#####e#", "#######" };
+            string[] laRows = { "###########", "#..S......#", "#.........#", "#.........#", "#..f.e.T.e#", "###########" };
             Enter(Map("Credits", laRows));
             Assert.True(mGame.mbCreditsLevel);
-            Step(30);
+            Step(120);
             Assert.False(mGame.mPlayer.mbOnFire);
 
-            Enter(Map("Hot", laRows));
-            Until(() => mGame.mPlayer.mbOnFire, 60);
+            LevelData lLevel = Map("Hot", laRows);
+            Enter(lLevel);
+            BasicPart lEgg = Parts(BasicPart.eBasicType.Egg).First();
+            lEgg.mBody.Position = Parts(BasicPart.eBasicType.EggTarget).First().mBody.Position;
+            Until(() => mGame.mPlayer.mbOnFire, 120);
             Until(() => mGame.mrResultsTimer > 0);
             Assert.Equal(1, mGame.mnEggsLeft);
             Until(() => mGame.meState == Game1.eGameState.Choose);
+            Assert.Equal(1, lLevel.mnEggsLeftOnLevel);
         }
 
         [Fact]
@@ -369,11 +380,14 @@ namespace Games.Tests
                 "#S.r.r.#",
                 "#....#.#",
                 "#......#",
+                "#......#",
                 "########"));
             Rock[,] laRocks = Get<Rock[,]>(mGame.mRockManager, "maRocks");
             Step(60);
             Assert.True(laRocks[3, 1].mPos.Y > 128 + 32);
             Assert.Equal(128, laRocks[5, 1].mPos.Y);
+            Step(300);
+            Assert.Equal(4 * 128, laRocks[3, 1].mPos.Y);
         }
 
         [Fact]

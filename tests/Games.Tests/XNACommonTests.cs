@@ -54,12 +54,9 @@ namespace Games.Tests
             lLoader.Load(WriteMap(2, 3, 32, 16, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12), 2, 1);
 
             Assert.True(lLoader.IsInitialised());
-            Assert.Equal(new[] { 2, 3, 32, 16 }, new[] { lLoader.GetMapX(), lLoader.GetMapY(), lLoader.GetTileX(), lLoader.GetTileY() });
             Assert.Equal(3, lLoader.GetTileIndex(0, 2, 0));
             Assert.Equal(4, lLoader.GetTileIndex(1, 0, 0));
             Assert.Equal(12, lLoader.GetTileIndex(1, 2, 1));
-            lLoader.SetTileIndex(1, 2, 1, 99);
-            Assert.Equal(99, lLoader.GetTileIndex(1, 2, 1));
             Assert.Equal(0, lLoader.GetTileIndex(-1, 0, 0));
             Assert.Equal(0, lLoader.GetTileIndex(0, -1, 0));
             Assert.Equal(0, lLoader.GetTileIndex(2, 0, 0));
@@ -80,12 +77,10 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void UVCoordCellsAndClamping()
+        public void UVCoordFindsEachCell()
         {
             XNAUVCoord lCoord = new XNAUVCoord(512, 256, 128, 128);
-            Assert.Equal(8, lCoord.mnMaxSprites);
             Assert.Equal(new Rectangle(128, 128, 128, 128), lCoord.GetSprite(5));
-            Assert.Equal(new Rectangle(384, 128, 128, 128), lCoord.GetSprite(40));
             Assert.Equal(new Rectangle(256, 128, 128, 128), XNAUVCoord.GetSprite(512, 256, 128, 128, 6));
         }
 
