@@ -190,10 +190,10 @@ namespace Games.Tests
             File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "Content/Levels/" + lName + ".xml"), lXml);
         }
 
-        GameplayScreen Play(string lLevel)
+        GameplayScreen Play(string lLevel, bool lbFromMenu = false)
         {
             mGame.LevelName = lLevel;
-            LoadingScreen.Load(mScreens, false, PlayerIndex.One, new GameplayScreen(false));
+            LoadingScreen.Load(mScreens, false, PlayerIndex.One, new GameplayScreen(lbFromMenu));
             GameplayScreen lScreen = WaitFor<GameplayScreen>();
             mGame.RunOneFrame();
             return lScreen;
@@ -220,12 +220,22 @@ namespace Games.Tests
         [Fact]
         public void TooLittleFluidLeftLosesAndEnterRetries()
         {
+            // Play from the menu loads the first level, though a later level was reached before
             WriteLevel("TestLose", true, "TestWin");
-            GameplayScreen lScreen = Play("TestLose");
+            string lFirst = mGame.Settings.FirstLevel;
+            mGame.Settings.FirstLevel = "TestLose";
+            try
+            {
+                GameplayScreen lScreen = Play("TestWin", true);
 
-            lScreen.HandleInput(Press(Keys.Enter));
-            Assert.NotSame(lScreen, WaitFor<GameplayScreen>(lScreen));
-            Assert.Equal("TestLose", mGame.LevelName);
+                lScreen.HandleInput(Press(Keys.Enter));
+                Assert.NotSame(lScreen, WaitFor<GameplayScreen>(lScreen));
+                Assert.Equal("TestLose", mGame.LevelName);
+            }
+            finally
+            {
+                mGame.Settings.FirstLevel = lFirst;
+            }
         }
 
         [Fact]
@@ -277,7 +287,18 @@ namespace Games.Tests
 
             lMenu.HandleInput(Press(Keys.Down));
             lMenu.HandleInput(Press(Keys.Enter));
-            WaitFor<HelpAndOptionsMenuScreen>().HandleInput(Press(Keys.Escape));
+            HelpAndOptionsMenuScreen lHelp = WaitFor<HelpAndOptionsMenuScreen>();
+            // each press lowers the music a tenth, from silence back to full
+            lHelp.HandleInput(Press(Keys.Enter));
+            Assert.Equal("Music volume: 9", lHelp.MenuEntries[0].Text);
+            for (int i = 0; i < 9; i++)
+            {
+                lHelp.HandleInput(Press(Keys.Enter));
+            }
+            Assert.Equal("Music volume: 0", lHelp.MenuEntries[0].Text);
+            lHelp.HandleInput(Press(Keys.Enter));
+            Assert.Equal("Music volume: 10", lHelp.MenuEntries[0].Text);
+            lHelp.HandleInput(Press(Keys.Escape));
             WaitFor<MainMenuScreen>().HandleInput(Press(Keys.Down));
             lMenu.HandleInput(Press(Keys.Enter));
             WaitFor<CreditsScreen>().HandleInput(Press(Keys.Escape));

@@ -65,7 +65,7 @@ namespace Puddle.ScreenSystem
             {
                 const string message = "Loading...";
                 Vector2 size = ScreenManager.Font.MeasureString(message);
-                ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, LetterBoxComponent.Matrix);
+                ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, LetterBoxComponent.Matrix);
                 ScreenManager.SpriteBatch.DrawString(ScreenManager.Font, message, new Vector2(640, 360) - size / 2, Color.Black * (TransitionAlpha / 255f));
                 ScreenManager.SpriteBatch.End();
             }

@@ -89,7 +89,7 @@ namespace Puddle.Screens
 
             if (fromMenu || string.IsNullOrEmpty(levelName))
             {
-                levelName = ((PuddleGame)(ScreenManager.Game)).Settings.FirstLevel;
+                levelName = ((PuddleGame)(ScreenManager.Game)).LevelName = ((PuddleGame)(ScreenManager.Game)).Settings.FirstLevel;
                 ((PuddleGame)(ScreenManager.Game)).LevelNumber = 0;
             }
 

@@ -30,8 +30,8 @@ namespace Puddle.Screens
         {
             MenuEntry backMenuEntry = new MenuEntry("Back");
 
-            musicMenuEntry.Selected += (sender, e) => { musicVolume = (musicVolume + 9) % 11; SetVolumes(); };
-            soundMenuEntry.Selected += (sender, e) => { soundVolume = (soundVolume + 9) % 11; SetVolumes(); };
+            musicMenuEntry.Selected += (sender, e) => { musicVolume = (musicVolume + 10) % 11; SetVolumes(); };
+            soundMenuEntry.Selected += (sender, e) => { soundVolume = (soundVolume + 10) % 11; SetVolumes(); };
             backMenuEntry.Selected += (sender, e) => OnCancel(e.PlayerIndex);
 
             MenuEntries.Add(musicMenuEntry);
@@ -60,7 +60,7 @@ namespace Puddle.Screens
         {
             SpriteFont font = ScreenManager.FontLittle;
             Vector2 size = font.MeasureString(help);
-            ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, LetterBoxComponent.Matrix);
+            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, LetterBoxComponent.Matrix);
             ScreenManager.SpriteBatch.DrawString(font, help, new Vector2(640 - size.X / 2, 190), Color.Black * (TransitionAlpha / 255f));
             ScreenManager.SpriteBatch.End();
             base.Draw(gameTime);

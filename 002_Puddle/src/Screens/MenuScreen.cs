@@ -88,7 +88,7 @@ namespace Puddle.Screens
             float alpha = TransitionAlpha / 255f;
             Color textColor = IsPopup ? Color.White : Color.Black;
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, LetterBoxComponent.Matrix);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, LetterBoxComponent.Matrix);
 
             Vector2 titleSize = font.MeasureString(menuTitle) * 1.5f;
             spriteBatch.DrawString(font, menuTitle, new Vector2(640 - titleSize.X / 2, 100 + offset), (IsPopup ? Color.LightSteelBlue : Color.DarkSlateBlue) * alpha,

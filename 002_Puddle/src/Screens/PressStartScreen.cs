@@ -33,7 +33,7 @@ namespace Puddle.Screens
             const string title = "Puddle";
             const string message = "Press Start or Enter";
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, LetterBoxComponent.Matrix);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, LetterBoxComponent.Matrix);
             Vector2 size = ScreenManager.Font.MeasureString(title) * 3;
             spriteBatch.DrawString(ScreenManager.Font, title, new Vector2(640, 260) - size / 2, Color.SteelBlue * alpha,
                 0, Vector2.Zero, 3, SpriteEffects.None, 0);
