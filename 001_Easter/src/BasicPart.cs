@@ -75,14 +75,15 @@ namespace Easter
         {
             Vector2 lPos = mBody.Position - lCameraPos;
             mrPan = lPos.X;
-            mrPan /= 1280f;
-            if (mrPan < 0) mrPan = 0;
+            mrPan = mrPan / 640f - 1;
+            if (mrPan < -1) mrPan = -1;
             if (mrPan > 1) mrPan = 1;
             Vector2 lOffset;
             lOffset = new Vector2();
             lOffset.X = 640 - lPos.X;
             lOffset.Y = 360 - lPos.Y;
             mrVolAtten = 1 - (lOffset.Length() / 1280);
+            if (mrVolAtten < 0) mrVolAtten = 0;
             SpriteEffects lEffect=SpriteEffects.None;
             if (meType == eBasicType.RightConveyor)
             {
@@ -104,14 +105,15 @@ namespace Easter
 
             Vector2 lPos = mBody.Position - lCameraPos;
             mrPan = lPos.X;
-            mrPan /= 1280f;
-            if (mrPan < 0) mrPan = 0;
+            mrPan = mrPan / 640f - 1;
+            if (mrPan < -1) mrPan = -1;
             if (mrPan > 1) mrPan = 1;
             Vector2 lOffset;
             lOffset = new Vector2();
             lOffset.X = 640 - lPos.X;
             lOffset.Y = 360 - lPos.Y;
             mrVolAtten = 1 - (lOffset.Length() / 1280);
+            if (mrVolAtten < 0) mrVolAtten = 0;
             if (!mbAutoRender) return;
             Vector2 lBox;
             lBox = lPos * lrScale;

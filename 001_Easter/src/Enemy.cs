@@ -74,14 +74,14 @@ namespace Easter
 
                 //wheels
                 mWheelL = mGame.GetFreePart();
-                mWheelL.GeneratePart( mGame.mRenderObjects.mTurtleWheel );
+                mWheelL.GeneratePart( lBodyVerts );
                 mWheelL.mbAutoRender = true;
 
                 mWheelL.mBody.Position = lPosLeft;
                 mWheelL.mGeom.CollisionGroup = mnUniqueID;
                 
                 mWheelR = mGame.GetFreePart();
-                mWheelR.GeneratePart( mGame.mRenderObjects.mTurtleWheel );
+                mWheelR.GeneratePart( lBodyVerts );
                 mWheelR.mbAutoRender = true;
 
                 mWheelR.mBody.Position = lPosRight;
@@ -209,7 +209,7 @@ namespace Easter
                 UpdateTurtleType( lrStep );
             }
 
-            if ( meType == eEnemyType.Bouncer )
+            if ( meType == eEnemyType.Bouncer && lrStep > 0.001f )
             {
                 UpdateJumpType();
             }
@@ -258,7 +258,7 @@ namespace Easter
                 mSFXLoop.Volume = MathHelper.Clamp( mBody.mrVolAtten + mSFXLoop.Pitch * 0.5f + 0.25f, 0.0f, 1.0f );
             }
 
-            if ( mnUpdates % 600 == 0 )
+            if ( mnUpdates % 600 == 0 && lrStep > 0.001f )
             {
                 mbGoingLeft = !mbGoingLeft;
                 mrTorque = 0.0f;
@@ -356,11 +356,25 @@ namespace Easter
             {
                 mWheelL.Dispose();
                 mWheelL = null;
+                mLeftWheelJoint.Dispose();
             }
             if ( mWheelR != null )
             {
                 mWheelR.Dispose();
                 mWheelR = null;
+                mRightWheelJoint.Dispose();
+            }
+            if ( mEyeL != null )
+            {
+                mEyeL.Dispose();
+                mEyeL = null;
+                mLeftEyeJoint.Dispose();
+            }
+            if ( mEyeR != null )
+            {
+                mEyeR.Dispose();
+                mEyeR = null;
+                mRightEyeJoint.Dispose();
             }
 
             if ( mSFXLoop != null )
@@ -375,6 +389,7 @@ namespace Easter
                 {
                     mFeet[ c ].Dispose();
                     mFeet[ c ] = null;
+                    mFeetJoint[ c ].Dispose();
                 }
             }
         }

@@ -291,6 +291,8 @@ namespace Easter
                     {
                         enable( false );
                     }
+                    mInputStateLastFrame = stateThisFrame;
+                    mPadStateLastFrame = padStateThisFrame;
                     return;
                 }
 
@@ -301,6 +303,8 @@ namespace Easter
                     {
                         enable( false );
                     }
+                    mInputStateLastFrame = stateThisFrame;
+                    mPadStateLastFrame = padStateThisFrame;
                     return;
                 }
             }

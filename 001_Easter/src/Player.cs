@@ -122,6 +122,24 @@ namespace Easter
             {
                 mHandSpring.Dispose();
             }
+            if (mHead != null)
+            {
+                mHead.Dispose();
+                mLeftEarStart.Dispose();
+                mLeftEarEnd.Dispose();
+                mRightEarStart.Dispose();
+                mRightEarEnd.Dispose();
+                mHeadRevolute.Dispose();
+                mHeadAngleJoint.Dispose();
+                mLeftEarStartRevolute.Dispose();
+                mLeftEarEndRevolute.Dispose();
+                mRightEarStartRevolute.Dispose();
+                mRightEarEndRevolute.Dispose();
+                mLeftEarStartAngleJoint.Dispose();
+                mLeftEarEndAngleJoint.Dispose();
+                mRightEarStartAngleJoint.Dispose();
+                mRightEarEndAngleJoint.Dispose();
+            }
 
             mPart = null;
             mHands = null;

@@ -175,6 +175,7 @@ namespace Easter
             }
             catch (Exception)
             {
+                container.Dispose();
                 return false;
             }
 
@@ -186,6 +187,9 @@ namespace Easter
             if (TowerHeight != this.mnTowerHeight)
             {
                 XNALog.debug("Warning, level data has CHANGED since game was saved!!\n");
+                stream.Close();
+                container.Dispose();
+                return false;
             }
 
             this.mnPlayerX = reader.ReadInt32();
@@ -436,7 +440,7 @@ namespace Easter
 
             int i;
             lNum--;
-            for (i = 0; i < lNum; i++)
+            for (i = 0; i <= lNum; i++)
             {
                 if (maLevelData[i].mnEstimatedDifficulty > hardest)
                 {

@@ -72,6 +72,7 @@ namespace Easter
         }
         private void UpdateHitMap()
         {
+            System.Array.Clear(maOccupied, 0, maOccupied.Length);
             for (int lX = 0; lX < mnMaxX; lX++)
             {
                 for (int lY = 0; lY < mnMaxY; lY++)

@@ -113,7 +113,7 @@ namespace Games.Tests
         static LevelData Map(string lName, params string[] laRows)
         {
             Dictionary<char, int> lValues = new Dictionary<char, int> { { '.', 0 }, { 'S', 1 }, { 'T', 2 }, { '#', 3 }, { '=', 53 },
-                { 'f', 93 }, { 'r', 112 }, { '<', 123 }, { '>', 126 }, { 'e', 129 }, { 'o', 150 }, { 'p', 161 } };
+                { 'f', 93 }, { 'r', 112 }, { '<', 123 }, { '>', 126 }, { 'e', 129 }, { 'o', 150 }, { 'p', 161 }, { 'b', 163 } };
             string lPath = Path.Combine(Path.GetTempPath(), "easter-map-" + Guid.NewGuid().ToString("N") + ".xmp");
             using (BinaryWriter lWriter = new BinaryWriter(File.Create(lPath)))
             {
@@ -388,6 +388,36 @@ namespace Games.Tests
             Assert.Equal(128, laRocks[5, 1].mPos.Y);
             Step(300);
             Assert.Equal(4 * 128, laRocks[3, 1].mPos.Y);
+            Assert.True(mGame.mRockManager.IsRockAt(3, 4));
+            Assert.False(mGame.mRockManager.IsRockAt(3, 2) || mGame.mRockManager.IsRockAt(3, 3));
+        }
+
+        [Fact]
+        public void AnEggFarFromTheCameraIsHeardAtNoVolume()
+        {
+            Enter(Map("Far",
+                "##########",
+                "#S.e.e.T.#",
+                "##########"));
+            BasicPart lEgg = Parts(BasicPart.eBasicType.Egg).First();
+            lEgg.mBody.Position += new Vector2(3000, 0);
+            Step(1);
+            Assert.Equal(0, lEgg.mrVolAtten);
+        }
+
+        [Fact]
+        public void APlacedAgainBunnyAndADisposedBouncerLeaveNothingInTheWorld()
+        {
+            Enter(Map("Bouncer",
+                "#########",
+                "#S.....b#",
+                "#########"));
+            System.Collections.IList laJoints = Get<System.Collections.IList>(mGame.mPhysics, "mJoints");
+            int lnParts = mGame.maParts.Count(p => p.mBody != null), lnJoints = laJoints.Count;
+            mGame.mPlayer.PositionPlayer(mGame.mPlayer.mPart.mBody.Position);
+            Assert.Equal(new[] { lnParts, lnJoints }, new[] { mGame.maParts.Count(p => p.mBody != null), laJoints.Count });
+            mGame.maEnemies[0].Dispose();
+            Assert.Equal(new[] { lnParts - 7, lnJoints - 6 }, new[] { mGame.maParts.Count(p => p.mBody != null), laJoints.Count });
         }
 
         [Fact]
