@@ -40,7 +40,13 @@ namespace FarseerGames.FarseerPhysics.Factories
         // The outline is held around its centroid, which is the body's Position; lrGridSize is not used.
         public Geom CreatePolygonGeom(PhysicsSimulator lSimulator, Body lBody, Vertices lVertices, float lrGridSize)
         {
-            Geom lGeom = new Geom(lBody, lVertices);
+            return CreatePolygonGeom(lSimulator, lBody, lVertices, Vector2.Zero, lrGridSize);
+        }
+
+        // As above, with the outline's centroid at lOffset from the body's Position (in body coordinates).
+        public Geom CreatePolygonGeom(PhysicsSimulator lSimulator, Body lBody, Vertices lVertices, Vector2 lOffset, float lrGridSize)
+        {
+            Geom lGeom = new Geom(lBody, lVertices, lOffset);
             lSimulator?.Add(lGeom);
             return lGeom;
         }

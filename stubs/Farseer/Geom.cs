@@ -27,14 +27,14 @@ namespace FarseerGames.FarseerPhysics.Collisions
         public float FrictionCoefficient = 0.2f;
         public AABB AABB { get; } = new AABB();
 
-        internal Geom(Body lBody, Vertices lVertices)
+        internal Geom(Body lBody, Vertices lVertices, Vector2 lOffset)
         {
             mBody = lBody;
             Vector2 lCentroid = lVertices.GetCentroid();
             List<Vector2> lPoints = new List<Vector2>();
             foreach (Vector2 lV in lVertices)
             {
-                lPoints.Add(lV - lCentroid);
+                lPoints.Add(lV - lCentroid + lOffset);
             }
             maLocal = Polygon.ConvexHull(lPoints).ToArray();
             maWorld = new Vector2[maLocal.Length];

@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using FarseerGames.FarseerPhysics;
+using FarseerGames.FarseerPhysics.Collisions;
 using Puddle;
+using Puddle.Fluids;
 using Puddle.Physics;
 using Puddle.SceneSystem;
 using Puddle.Screens;
@@ -122,6 +125,30 @@ namespace Games.Tests
             Assert.Equal(200, lScene.PhysicsManager.Fluids.Particles.Count);
             Assert.All(lScene.PhysicsManager.Fluids.Particles, p => Assert.InRange(p.Position.X, 750, 1050));
             lScene.Unload(mGame);
+        }
+
+        [Fact]
+        public void EachShapeOfAnObjectCollidesWhereItIsDrawn()
+        {
+            SceneObject lObject = new SceneObject();
+            lObject.Collisions.Add(Box(0, 0, 10, 10));
+            lObject.Collisions.Add(Box(100, 0, 110, 10));
+            SceneInstance lInstance = new SceneInstance() { OriginalPosition = new Vector2(500, 0) };
+            lInstance.Load(lObject, new PhysicsSimulator());
+
+            Vector2 lMin = new Vector2(604, 4), lMax = new Vector2(606, 6);
+            AABB lDrawn = new AABB();
+            lDrawn.Update(ref lMin, ref lMax);
+            Assert.True(AABB.Intersect(lInstance.Geoms[1].AABB, lDrawn));
+        }
+
+        [Fact]
+        public void AnAttractingFieldPullsParticlesIn()
+        {
+            Particle lParticle = new Particle(new Vector2(10, 0));
+            new FieldForce(Vector2.Zero, 100, 50).Apply(lParticle);
+            lParticle.Update(1);
+            Assert.True(lParticle.Position.X < 10);
         }
 
         [Fact]

@@ -180,7 +180,7 @@ namespace Puddle.Fluids
 
             dir.Normalize();
             Vector2.Multiply(ref dir, displace, out dir);
-            Vector2.Multiply(ref dir, attract ? -1 : 1, out dir);
+            Vector2.Multiply(ref dir, attract ? 1 : -1, out dir);
 
             p.ApplyForce(dir);
         }

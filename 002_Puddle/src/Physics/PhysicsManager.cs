@@ -222,6 +222,7 @@ namespace Puddle.Physics
 
             // Compute average
             Vector2 velocity = Vector2.Zero;
+            int nbActive = 0;
             int nbColTmp = 0;
                         
             // Update fluids and collide with obstacles
@@ -232,6 +233,7 @@ namespace Puddle.Physics
                     continue;
 
                 velocity += p.velocity;
+                nbActive++;
 
                 Vector2 point = p.Position;
                 foreach (SceneInstance i in intersectingInstances)
@@ -251,6 +253,7 @@ namespace Puddle.Physics
                         {
                             SoundManager.Instance.PlayKill(feature.Collision.KillingType);
                             p.IsActive = false;
+                            break;
                         }
                     }
 
@@ -311,7 +314,7 @@ namespace Puddle.Physics
             nbCollision = nbColTmp;
             averageVelocity = velocity;
 
-            SoundManager.Instance.FluidSpeed = (averageVelocity.Length() / fluids.Particles.Count) * 0.1f;
+            SoundManager.Instance.FluidSpeed = (averageVelocity.Length() / Math.Max(nbActive, 1)) * 0.1f;
             
             // Update SPH particles
             fluids.Update(GameTime);

@@ -97,7 +97,7 @@ namespace Puddle.SceneSystem
 
             foreach (Collision collision in sceneObject.Collisions.Where(c => !c.IsKillingZone && !c.IsEndZone))
             {
-                Geom geom = GeomFactory.Instance.CreatePolygonGeom(physics, Body, collision.Vertices, 0);
+                Geom geom = GeomFactory.Instance.CreatePolygonGeom(physics, Body, collision.Vertices, collision.Vertices.GetCentroid() - bodyOffset, 0);
                 geom.FrictionCoefficient = collision.Friction;
                 Geoms.Add(geom);
             }

@@ -200,7 +200,7 @@ namespace Puddle.SceneSystem
         public void Update(GameTime GameTime)
         {
             timer += (Single)GameTime.ElapsedGameTime.TotalSeconds;
-            if (timer >= (1 / FrameRate))
+            while (timer >= (1 / FrameRate))
             {
                 currentFrame = (currentFrame + 1) % Math.Max(1, Frames);
                 timer -= (1 / FrameRate);

@@ -283,7 +283,7 @@ namespace Puddle.Screens
 
                     if (scene.EndZones.Count > 0 && scene.PhysicsManager.Fluids.Particles.Count > 0)
                     {
-                        var endRatio = scene.EndZones.Select(i => i.SceneObject.Collisions.Sum( (C) => { return C.IsEndZone ? C.EndRatio : 0.0f; } )).First();
+                        var endRatio = scene.EndZones.Select(i => i.SceneObject.Collisions.Sum( (C) => { return C.IsEndZone ? C.EndRatio : 0.0f; } )).Sum();
                         var progressRatio = ((float)particles.Count() / (float)scene.PhysicsManager.Fluids.Particles.Count);
 
                         infos += String.Format("Total End Ratio: {0}\n", endRatio);

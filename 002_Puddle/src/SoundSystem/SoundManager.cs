@@ -92,6 +92,7 @@ namespace Puddle.SoundSystem
             PlayCue("LevelStart");
             audioEngine.SetGlobalVariable("Level", ((PuddleGame)Game).LevelNumber);
 
+            musicMain = null;
             if (!String.IsNullOrEmpty(Scene.MusicCueName))
             {
                 musicMain = soundBank.GetCue(Scene.MusicCueName);
