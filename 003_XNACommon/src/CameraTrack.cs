@@ -56,6 +56,7 @@ namespace XNACommon
 			mrTrackTime = 0;
 			mnCurrentNode = 0;
 			mnNextNode = 1;
+			mrTimeUntilNextNode = mTrackData.maNodes[1].mTime;
 		}
 
 		public CameraTrack()
@@ -136,10 +137,10 @@ namespace XNACommon
 
         public void SaveToDisk()
         {
-            StorageContainer mContainer = mDevice.OpenContainer("X-Fighter");
+            using StorageContainer mContainer = mDevice.OpenContainer("X-Fighter");
 			string filename = Path.Combine(mContainer.Path, mCameraTrackFileName);
 
-			FileStream stream = File.Open(filename, FileMode.Create);
+			using FileStream stream = File.Open(filename, FileMode.Create);
 			XmlSerializer serializer = new XmlSerializer(typeof(CameraTrackData));
 
 			serializer.Serialize(stream, mTrackData);
@@ -148,10 +149,15 @@ namespace XNACommon
 
         public void LoadFromDisk()
          {
-             StorageContainer mContainer = mDevice.OpenContainer("X-Fighter");
+             using StorageContainer mContainer = mDevice.OpenContainer("X-Fighter");
 			string filename = Path.Combine(mContainer.Path, mCameraTrackFileName);
 
-			FileStream stream = File.Open(filename, FileMode.OpenOrCreate);
+			if (!File.Exists(filename))
+			{
+				return;
+			}
+
+			using FileStream stream = File.Open(filename, FileMode.Open);
 			XmlSerializer serializer = new XmlSerializer(typeof(CameraTrackData));
 			
 			mTrackData = (CameraTrackData) serializer.Deserialize(stream);
@@ -269,6 +275,11 @@ namespace XNACommon
 				}
 
 				mrTrackTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
+
+				if (mrTrackTime >= mrTotalTime)
+				{
+					mrTrackTime = mrTotalTime;
+				}
 			}
 
 			if (mbInEditMode)
@@ -303,7 +314,7 @@ namespace XNACommon
 				{
 					if (mrTrackTime > mTrackData.maNodes[mnCurrentNode].mTime)
 					{
-						float llrMag = (mTrackData.maNodes[mnNextNode].mTime - mrTrackTime) / 200f;
+						float llrMag = (mrTrackTime - mTrackData.maNodes[mnCurrentNode].mTime) / 200f;
 
 						if (llrMag < 0.2f)
 						{
@@ -342,7 +353,7 @@ namespace XNACommon
 					{
 						mrTrackTime = mTrackData.maNodes[mnNextNode].mTime;
 
-						if (mnCurrentNode <= mnNumNodes)
+						if (mnCurrentNode < mnNumNodes - 2)
 						{
 							mnCurrentNode += 1;
 						}
@@ -415,13 +426,13 @@ namespace XNACommon
 				ks = Keyboard.GetState();
 				if (ks.IsKeyDown(Keys.PageDown))
 				{
-					mTrackData.maNodes[mnCurrentNode].mTarget.Z += 1f;
+					mTrackData.maNodes[mnCurrentNode].mTarget.Y += 1f;
 				}
 
 				ks = Keyboard.GetState();
 				if (ks.IsKeyDown(Keys.PageUp))
 				{
-					mTrackData.maNodes[mnCurrentNode].mTarget.Z -= 1f;
+					mTrackData.maNodes[mnCurrentNode].mTarget.Y -= 1f;
 				}
 
 				ks = Keyboard.GetState();
@@ -452,6 +463,11 @@ namespace XNACommon
 
 		public void MoveToNextNode()
 		{
+			if (mnNextNode + 1 >= mnNumNodes)
+			{
+				return;
+			}
+
 			mnNextNode += 1;
 			mnCurrentNode += 1;
 			mrTimeUntilNextNode = mTrackData.maNodes[mnNextNode].mTime - mTrackData.maNodes[mnCurrentNode].mTime;

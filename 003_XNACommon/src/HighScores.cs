@@ -21,7 +21,7 @@ namespace XNACommon
     public class HighScores
     {
         private NetworkSessionType mSessionType = NetworkSessionType.PlayerMatch;
-        public bool HighEndian { get { return mHighEndian; } set { mHighEndian = false; } }
+        public bool HighEndian { get { return mHighEndian; } set { mHighEndian = value; } }
         public delegate void HighScoreVoidCallback();
         private delegate void OperationCompleteCallback();
 
@@ -89,18 +89,25 @@ namespace XNACommon
 
             string filePath = Path.Combine(container.Path, "highscores.sav");
 
-            // Open the file.
-            FileStream stream = File.Open(filePath, FileMode.OpenOrCreate);
+            try
+            {
+                // Open the file, truncated.
+                using FileStream stream = File.Open(filePath, FileMode.Create);
 
-            // Convert the object to XML data and put it in the stream.
-            XmlSerializer serializer = new XmlSerializer(typeof(List<HighScoreList>));
-            serializer.Serialize(stream, mLocalScoreLists);
+                // Convert the object to XML data and put it in the stream.
+                XmlSerializer serializer = new XmlSerializer(typeof(List<HighScoreList>));
+                serializer.Serialize(stream, mLocalScoreLists);
 
-            // Close the file.
-            stream.Close();
+                // Close the file.
+                stream.Close();
+                mDebugString = "High score save complete";
+            }
+            catch (Exception)
+            {
+                mDebugString = "High score save failed";
+            }
             container.Dispose();
 
-            mDebugString = "High score save complete";
             XNALog.debug(mDebugString + "\n");
 
             if (mPostSaveCallback != null)
@@ -130,7 +137,10 @@ namespace XNACommon
                 XmlSerializer serializer = new XmlSerializer(typeof(List<HighScoreList>));
                 try
                 {
-                    mLocalScoreLists = (List<HighScoreList>)serializer.Deserialize(stream);
+                    lock (mLocalScoreLists)
+                    {
+                        mLocalScoreLists = (List<HighScoreList>)serializer.Deserialize(stream);
+                    }
                 }
                 catch (Exception)
                 { 
@@ -285,14 +295,15 @@ namespace XNACommon
                             if (mUpdates % 30 == 0 && mCurrentScoreSendIndex < mLocalScoreLists[mCurrentScoreTableIndex].mList.Count)
                             {
                                 HighScore temp = mLocalScoreLists[mCurrentScoreTableIndex].mList[mCurrentScoreSendIndex];
-                                mPacketWriter.Write(temp.Name);
-                                mPacketWriter.Write(temp.Score);
-                                mPacketWriter.Write(mCurrentScoreTableIndex);
 
                                 foreach (LocalNetworkGamer localgamer in mNetworkSession.LocalGamers)
                                 {
                                     foreach (NetworkGamer gamer in mNetworkSession.RemoteGamers)
                                     {
+                                        // SendData empties the writer: one packet per recipient
+                                        mPacketWriter.Write(temp.Name);
+                                        mPacketWriter.Write(temp.Score);
+                                        mPacketWriter.Write(mCurrentScoreTableIndex);
                                         localgamer.SendData(mPacketWriter, SendDataOptions.InOrder, gamer);
                                     }
                                 }
@@ -319,7 +330,10 @@ namespace XNACommon
                                     mIncomingScore = mPacketReader.ReadInt32();
                                     mIncomingTable = mPacketReader.ReadInt32();
                                     mDebugString = "Receiving highscore data from " + mIncomingSender.Gamertag;
-                                    AddHighScoreInternal(mIncomingName, mIncomingScore, mIncomingTable);
+                                    lock (mLocalScoreLists)
+                                    {
+                                        AddHighScoreInternal(mIncomingName, mIncomingScore, mIncomingTable);
+                                    }
 
                                 }
                             }
@@ -341,7 +355,10 @@ namespace XNACommon
                     mMutex.ReleaseMutex();
                     foreach (PendingHighScore pending in tempScores)
                     {
-                        AddHighScoreInternal(pending.Score.Name, pending.Score.Score, pending.TableIndex);                        
+                        lock (mLocalScoreLists)
+                        {
+                            AddHighScoreInternal(pending.Score.Name, pending.Score.Score, pending.TableIndex);
+                        }
                     }                                
                 }
 
@@ -467,7 +484,7 @@ namespace XNACommon
                             mLocalScoreLists[tableIndex].mList.Add(hs);
                         }
                     }
-                    for (i = mLocalScoreLists[tableIndex].mList.Count - 1; i > 0; i--)
+                    for (i = mLocalScoreLists[tableIndex].mList.Count - 1; i >= 0; i--)
                     {
                         if (success == false && mLocalScoreLists[tableIndex].mList[i].Score < lnscore)
                         {
@@ -521,41 +538,53 @@ namespace XNACommon
         }
         public HighScore getHighScore(int index, int tableIndex)
         {
-            if (tableIndex < mLocalScoreLists.Count && index < mLocalScoreLists[tableIndex].mList.Count )
+            lock (mLocalScoreLists)
             {
-                return mLocalScoreLists[tableIndex].mList[index];
+                if (tableIndex < mLocalScoreLists.Count && index < mLocalScoreLists[tableIndex].mList.Count )
+                {
+                    return mLocalScoreLists[tableIndex].mList[index];
+                }
             }
     
             return null;
         }
         public int getNumHighScores( int tableIndex )
         {
-            if (tableIndex < mLocalScoreLists.Count)
+            lock (mLocalScoreLists)
             {
-	            return mLocalScoreLists[tableIndex].mList.Count;
+                if (tableIndex < mLocalScoreLists.Count)
+                {
+	                return mLocalScoreLists[tableIndex].mList.Count;
+                }
             }
             return 0;            
         }
         public int GetGlobalPosition(int lnScore, int tableIndex)
         {
-	        if (mLocalScoreLists[tableIndex].mList.Count > 0)
-	        {
-		        for (int i = 0; i < mLocalScoreLists[tableIndex].mList.Count; i++)
-		        {
-			        if (lnScore > mLocalScoreLists[tableIndex].mList[i].Score)
-				        return i;			
-		        }
-	        }
+            lock (mLocalScoreLists)
+            {
+	            if (mLocalScoreLists[tableIndex].mList.Count > 0)
+	            {
+		            for (int i = 0; i < mLocalScoreLists[tableIndex].mList.Count; i++)
+		            {
+			            if (lnScore > mLocalScoreLists[tableIndex].mList[i].Score)
+				            return i;			
+		            }
+	            }
 
-	        return 0;
+	            return mLocalScoreLists[tableIndex].mList.Count;
+            }
         }
         public int GetGlobalPosition(String name, int tableIndex)
         {
-	        for (int i = 0; i < mLocalScoreLists[tableIndex].mList.Count; i++)
-	        {
-		        if (name == mLocalScoreLists[tableIndex].mList[i].Name)
-			        return i;			
-	        }
+            lock (mLocalScoreLists)
+            {
+	            for (int i = 0; i < mLocalScoreLists[tableIndex].mList.Count; i++)
+	            {
+		            if (name == mLocalScoreLists[tableIndex].mList[i].Name)
+			            return i;			
+	            }
+            }
 
 	        return -1;
         }

@@ -48,7 +48,7 @@ namespace XNACommon
         {
             mbFaceDir = true;
             Vector2 lMom = new Vector2(mMomentum.X, mMomentum.Y);
-            if (lMom.X != 0.0f && lMom.Y != 0.0f)
+            if (lMom.X != 0.0f || lMom.Y != 0.0f)
             {
                 lMom.Normalize();
                 mrRotation = VectorToAngle(lMom);

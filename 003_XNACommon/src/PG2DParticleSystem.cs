@@ -57,6 +57,7 @@ namespace XNACommon
             for (int a = 0; a < V_NUM_PARTICLES; a++)
 			{
                 maParticle[a] = new PG2DParticle();
+                maParticle[a].Init(lContent, lAspectRatio);
 
 				maParticle[a].mArrayIndex = a;
 				
@@ -222,8 +223,9 @@ namespace XNACommon
 		{
 			mSpriteBatch.Begin(lBlend, SpriteSortMode.Deferred, SaveStateMode.None);
 
-			mCamPos.X *= lrScale;
-			mCamPos.Y *= lrScale;
+			Vector2 lCamPos = mCamPos;
+			lCamPos.X *= lrScale;
+			lCamPos.Y *= lrScale;
 
 			Color lCol;
 			PG2DParticle lPart = null;
@@ -237,6 +239,7 @@ namespace XNACommon
 
 					lVec.X *= lrScale;
 					lVec.Y *= lrScale;
+					lVec += lCamPos;
 
 					if (lVec.X < -512 || lVec.Y < -512 || lVec.X > mCurrentViewportWidth + 512 || lVec.Y > mCurrentViewportHeight + 512)
 					{
@@ -246,8 +249,6 @@ namespace XNACommon
 
 						continue;
 					}
-
-					lVec += mCamPos;
 
 					float llrAlpha = lPart.mrAlpha + lPart.mrBaseAlpha;
 
@@ -370,7 +371,10 @@ namespace XNACommon
 					Vector2 particlePos = new Vector2(particle.mPos.X, particle.mPos.Y);
 				
 					Vector2 diff = particlePos - center;
-					diff.Normalize();
+					if (diff != Vector2.Zero)
+					{
+						diff.Normalize();
+					}
 					
 					float pct_scale = (float)mRand.NextDouble();
 					float scale = (float)(minVel + (maxVel - minVel) * pct_scale);

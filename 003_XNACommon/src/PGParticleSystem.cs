@@ -57,8 +57,8 @@ namespace XNACommon
 
             if (mRand.Next(10) < 2)
             {
-                Vector3 lPos = new Vector3(mRand.Next(-1, 1), mRand.Next(1, 2), mRand.Next(-1, 1));
-                Vector3 lVel = new Vector3(mRand.Next(-15, 15), mRand.Next(11, 14), mRand.Next(-15, 15));
+                Vector3 lPos = new Vector3(mRand.Next(-1, 2), mRand.Next(1, 3), mRand.Next(-1, 2));
+                Vector3 lVel = new Vector3(mRand.Next(-15, 16), mRand.Next(11, 14), mRand.Next(-15, 16));
 
                 int lSlot = GetFreeParticleSlot();
                 maParticle[lSlot].Activate(lPos, lVel, true, true, 10, maModels[0]);

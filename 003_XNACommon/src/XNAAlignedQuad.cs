@@ -15,6 +15,7 @@ namespace XNACommon
         Texture2D mTexture;
         Effect mTexturedQuad;
         VertexPositionTexture[] quadVerts;
+        VertexDeclaration mVertexDeclaration;
 
         public Vector4 mCol;
 
@@ -24,6 +25,7 @@ namespace XNACommon
             mGraphics = lGraphics;
 
             quadVerts = new VertexPositionTexture[6];
+            mVertexDeclaration = new VertexDeclaration(VertexPositionTexture.VertexElements);
             mCol = new Vector4(1, 1, 1, 1);
         }
         public void Init(Texture2D lTexture, Effect lTexturedQuadEffect)
@@ -68,8 +70,7 @@ namespace XNACommon
             foreach (EffectPass pass in mTexturedQuad.CurrentTechnique.Passes)
             {
                 pass.Begin();
-                VertexDeclaration vertexDeclaration = new VertexDeclaration(VertexPositionTexture.VertexElements);
-                mGraphics.GraphicsDevice.VertexDeclaration = vertexDeclaration;
+                mGraphics.GraphicsDevice.VertexDeclaration = mVertexDeclaration;
                 mGraphics.GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.TriangleList, quadVerts, 0, 2);
                 pass.End();
             }

@@ -67,7 +67,7 @@ namespace XNACommon
                 lVertexList[i].Color = new Color((byte)128, (byte)128, (byte)128, (byte)(lNode.A * 255));
             }
 
-            if (lVertexList.Length > 2)
+            if (lVertexList.Length >= 2)
             {
                 mRenderProperties.mGraphics.GraphicsDevice.DrawUserPrimitives( 
                     Microsoft.Xna.Framework.Graphics.PrimitiveType.LineStrip, lVertexList, 0, lVertexList.Length - 1);

@@ -24,6 +24,7 @@ namespace XNACommon
         public Effect mFireEffect;
         float mrTime;
         float mrFireScale;
+        VertexDeclaration mVertexDeclaration;
 
         public XNAFire(GraphicsDeviceManager lGraphics)
         {
@@ -32,6 +33,7 @@ namespace XNACommon
             maFire = new FireInstance[V_MAX_FIRE];
 
             InitFireVerts();
+            mVertexDeclaration = new VertexDeclaration(VertexPositionTexture.VertexElements);
 
             mrTime = 0;
             mrFireScale = 1;
@@ -57,7 +59,7 @@ namespace XNACommon
             foreach (ModelMesh mesh in lModel.Meshes)
             {
                 lCenter = mesh.BoundingSphere.Center;
-                mFireEffect.Parameters["xTime"].SetValue(0.1f * mrTime * mFireCount);
+                mFireEffect.Parameters["xTime"].SetValue(0.1f * mrTime + mFireCount);
                 Matrix lRotMat = Matrix.CreateRotationX(lRotation.X) * Matrix.CreateRotationY(lRotation.Y) * Matrix.CreateRotationZ(lRotation.Z);
 
                 RenderAFire( lPos, lCenter, WVPMatrix, new Vector3(.5071f * mrFireScale, lrFireHeight * mrFireScale, .820721f * mrFireScale), lRotation);
@@ -88,8 +90,7 @@ namespace XNACommon
             foreach (EffectPass pass in mFireEffect.CurrentTechnique.Passes)
             {
                 pass.Begin();
-                VertexDeclaration vertexDeclaration = new VertexDeclaration(VertexPositionTexture.VertexElements);
-                mGraphics.GraphicsDevice.VertexDeclaration = vertexDeclaration;
+                mGraphics.GraphicsDevice.VertexDeclaration = mVertexDeclaration;
                 mGraphics.GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.TriangleList, fireVertices, 0, 2);
                 pass.End();
             }

@@ -40,6 +40,11 @@ namespace XNACommon
             return mbInitialised;
         }
 
+        public int GetLayers()
+        {
+            return maTile.GetLength(2);
+        }
+
         public void Load(string lLevelName, int lnLayers, int lnDataFields)
         {
             mnMapX = 32;
@@ -48,7 +53,8 @@ namespace XNACommon
             mnTileY = 32;
  
             lLevelName = (Path.Combine(Microsoft.Xna.Framework.Storage.StorageContainer.TitleLocation, lLevelName ));
-            mFileStream = new BinaryReader(new FileStream(lLevelName, FileMode.Open, FileAccess.Read));
+            using FileStream lFile = new FileStream(lLevelName, FileMode.Open, FileAccess.Read);
+            mFileStream = new BinaryReader(lFile);
 
             mnMapX = mFileStream.ReadInt32();
             mnMapY = mFileStream.ReadInt32();

@@ -55,7 +55,7 @@ namespace XNACommon
 
             if (lLoader.IsInitialised())
             {
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < 8 && i < lLoader.GetLayers(); i++)
                 {
                     mbRenderThisLayer[i] = true;
                 }

@@ -100,7 +100,7 @@ namespace XNACommon
             mCurrCameraTarget = mCurrCameraTargetStore;
             
             mProjection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(mFov), mAspectRatio, mNearClip, mFarClip);
-            mView = Matrix.CreateLookAt( mCurrCameraPos, mCurrCameraTarget, Vector3.Up );
+            mView = Matrix.CreateLookAt( mCurrCameraPos, mCurrCameraTarget, mUpVector );
 				
 			WVPMatrix			=	Matrix.Identity * mView * mProjection;
         }
@@ -128,7 +128,7 @@ namespace XNACommon
 			mCurrCameraTarget -= displac;
 			
 			
-			mCameraRight = Vector3.Cross(mCurrCameraPos,mCurrCameraTarget);
+			mCameraRight = Vector3.Cross(mCurrCameraTarget - mCurrCameraPos, mUpVector);
 
 
 
@@ -145,7 +145,7 @@ namespace XNACommon
 			mCurrCameraTarget=mTargCameraTarget;
 			
             mProjection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(mFov), mAspectRatio, mNearClip, mFarClip);
-            mView = Matrix.CreateLookAt( mCurrCameraPos, mCurrCameraTarget, Vector3.Up );
+            mView = Matrix.CreateLookAt( mCurrCameraPos, mCurrCameraTarget, mUpVector );
             WVPMatrix	=	Matrix.Identity * mView * mProjection;
 		}
 		

@@ -112,6 +112,14 @@ namespace Games.Tests
             Assert.True(laParts[1].active);
             lRenderer.Update(2f);
             Assert.False(((particle[])lField.GetValue(lRenderer))[1].active);
+
+            // short steps add up: a 1 s particle is gone after 1.1 s at 200 steps a second
+            lRenderer.AddParticle(0, Vector3.Zero, Vector3.Zero, Vector3.One, 1f, 0f, 1, 0, 0f);
+            for (int i = 0; i < 220; i++)
+            {
+                lRenderer.Update(0.005f);
+            }
+            Assert.False(((particle[])lField.GetValue(lRenderer))[0].active);
         }
 
         [Fact]
@@ -161,8 +169,11 @@ namespace Games.Tests
             }
 
             CameraTrack lTrack = new CameraTrack();
-            lTrack.mCameraTrackFileName = "track.xml";
+            lTrack.mCameraTrackFileName = "none.xml";
             lTrack.Init(16f / 9f, null, null, lDevice);
+            // nothing saved under that name yet: the track stays as it is
+            lTrack.LoadFromDisk();
+            lTrack.mCameraTrackFileName = "track.xml";
             lTrack.LoadFromDisk();
             GameTime lTime = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(2.5));
             lTrack.Update(lTime, Vector3.Zero, Vector3.Zero);
@@ -186,6 +197,65 @@ namespace Games.Tests
                 lCopy.Update(lTime, Vector3.Zero, Vector3.Zero);
             }
             Assert.Equal(lTrack.GetPos(), lCopy.GetPos());
+
+            // rewound midway, it starts over
+            lCopy.Rewind();
+            lCopy.Update(lTime, Vector3.Zero, Vector3.Zero);
+            lCopy.Update(lTime, Vector3.Zero, Vector3.Zero);
+            Assert.Equal(new Vector3(25f, 0f, 0f), lCopy.GetPos());
+
+            // played past its end, the default track holds at its last node; the editor stepping on stays there too
+            CameraTrack lDefault = new CameraTrack();
+            lDefault.Init(16f / 9f, null, null, lDevice);
+            for (int i = 0; i < 70; i++)
+            {
+                lDefault.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(10)), Vector3.Zero, Vector3.Zero);
+            }
+            Assert.Equal(new Vector3(0f, 0f, -200f), lDefault.GetPos());
+            MethodInfo lSetKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
+            lDefault.SetEditMode(true);
+            try
+            {
+                lSetKeys.Invoke(null, new object[] { new List<Keys> { Keys.NumPad9 } });
+                for (int i = 0; i < 3; i++)
+                {
+                    lDefault.Update(lTime, Vector3.Zero, Vector3.Zero);
+                }
+            }
+            finally
+            {
+                lSetKeys.Invoke(null, new object[] { new List<Keys>() });
+            }
+            Assert.Equal(new Vector3(0f, 0f, -200f), lDefault.GetPos());
+        }
+
+        [Fact]
+        public void MapRendererDrawsTheLayersTheMapHolds()
+        {
+            using (DeviceGame lGame = new DeviceGame())
+            {
+                lGame.RunOneFrame();
+                XNAMappyLoader lLoader = new XNAMappyLoader();
+                lLoader.Load(WriteMap(1, 1, 32, 32, 1), 1, 1);
+                XNAMappyRenderer lRenderer = new XNAMappyRenderer();
+                lRenderer.Init(lLoader, new SpriteBatch(lGame.GraphicsDevice), new Texture2D(lGame.GraphicsDevice, 32, 32));
+                lRenderer.RenderAll(0, 0);
+                Assert.Equal(new[] { true, false }, lRenderer.mbRenderThisLayer[0..2]);
+            }
+        }
+
+        [Fact]
+        public void RenderPropertiesFindTheCameraRight()
+        {
+            using (Game lGame = new Game())
+            {
+                XNARenderProperties lProps = new XNARenderProperties(16f / 9f, null, new GraphicsDeviceManager(lGame));
+                lProps.mrTrackRate = 1f;
+                lProps.SetCameraPos(new Vector3(500f, 0f, 900f));
+                lProps.SetCameraTarget(new Vector3(500f, 0f, 0f));
+                lProps.UpdateViewAndProjection();
+                Assert.Equal(Vector3.UnitX, Vector3.Normalize(lProps.mCameraRight));
+            }
         }
 
         class DeviceGame : Game
@@ -225,13 +295,25 @@ namespace Games.Tests
                 lSystem.Render(SpriteBlendMode.Additive, SpriteSortMode.Deferred);
                 Assert.False(lSystem.maParticle[lnSlot].mbActive);
                 Assert.Equal(0f, lSystem.getNumUsedParticles());
+
+                // gravity pulls; drawn scaled, a particle is kept where the camera shows it
+                lnSlot = lSystem.AddParticle(new Vector2(5000f, 100f), Vector2.Zero, lTexture, true, false, 1f, 2f, Vector4.One);
+                lSystem.Update(1f, new Vector2(-4800f, 0f));
+                Assert.Equal(-5f, lSystem.maParticle[lnSlot].mMomentum.Y);
+                lSystem.Render(SpriteBlendMode.Additive, 1f);
+                Assert.True(lSystem.maParticle[lnSlot].mbActive);
+
+                // a directional particle faces its way, straight down too
+                lnSlot = lSystem.AddDirectionalExpandingParticle(Vector3.Zero, new Vector3(0f, 10f, 0f), lTexture, false, false, 1f, 2f, Vector4.One, 1f, 2f, 0f);
+                Assert.Equal(MathHelper.PiOver2, lSystem.maParticle[lnSlot].mrRotation);
             }
         }
 
         [Fact]
         public void HighScoresAsAGameDrivesThem()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", TempDir());
+            string lDir = TempDir();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", lDir);
             using (Game lGame = new Game())
             {
                 HighScores lScores = new HighScores(lGame, "ScoresTest", 2);
@@ -258,6 +340,7 @@ namespace Games.Tests
                     Assert.Equal(2, lScores.GetGlobalPosition("Ann", 0));
                     Assert.Equal(-1, lScores.GetGlobalPosition("Dan", 0));
                     Assert.Equal(2, lScores.GetGlobalPosition(70, 0));
+                    Assert.Equal(3, lScores.GetGlobalPosition(50, 0));
                     Assert.Equal(20, lScores.GetScoreUntilNextPosition(80, 0));
                     Assert.Equal(0, lScores.GetScoreUntilNextPosition(100, 0));
 
@@ -267,9 +350,37 @@ namespace Games.Tests
                     Assert.Equal(3, lScores.getNumHighScores(0));
                     Assert.Equal(90, lScores.getHighScore(1, 0).Score);
 
+                    // a save that cannot write says so, and the next goes over an earlier, longer save
+                    string lFile = Path.Combine(lDir, "ScoresTest", "highscores.sav");
+                    Directory.CreateDirectory(lFile);
                     lScores.mbSafeToAccessDisk = true;
                     lScores.requestSave();
                     Assert.True(WaitFor(() => !lScores.mSaveRequested));
+                    Assert.Equal("High score save failed", lScores.mDebugString);
+                    Directory.Delete(lFile);
+                    HighScoreList lOld = new HighScoreList();
+                    lOld.mList.Add(new HighScore { Name = new string('x', 2000), Score = 1 });
+                    using (FileStream lStream = File.Create(lFile))
+                    {
+                        new XmlSerializer(typeof(List<HighScoreList>)).Serialize(lStream, new List<HighScoreList> { lOld });
+                    }
+                    lScores.requestSave();
+                    Assert.True(WaitFor(() => !lScores.mSaveRequested));
+
+                    // low-first: a score between the first two goes between them
+                    lScores.AddHighScore("Dan", 20, 1);
+                    Assert.True(WaitFor(() => lScores.getNumHighScores(1) == 4));
+                    Assert.Equal(new[] { 10, 20 }, new[] { lScores.getHighScore(0, 1).Score, lScores.getHighScore(1, 1).Score });
+
+                    // the score thread waits while the tables are read
+                    object lTables = typeof(HighScores).GetField("mLocalScoreLists", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lScores);
+                    lock (lTables)
+                    {
+                        lScores.AddHighScore("Eve", 5, 0);
+                        Thread.Sleep(400);
+                        Assert.Equal(3, ((List<HighScoreList>)lTables)[0].mList.Count);
+                    }
+                    Assert.True(WaitFor(() => lScores.getNumHighScores(0) == 4));
                 }
                 finally
                 {

@@ -36,7 +36,7 @@ namespace XNACommon.Particles
 
         public float minY;
 
-  		public int lifetime;
+  		public float lifetime;
   		public int lifeleft;
   		public Vector3 colourDelta;
 
@@ -68,7 +68,7 @@ namespace XNACommon.Particles
 
 		
 			particlevertices = new particlevertex[MAX_PARTICLES];
-			particles = new particle[MAX_PARTICLES];
+			particles = new particle[MAX_PARTICLES + 1];	// one spare, never updated or drawn: setters after a failed add go there
 
 			try
 			{
@@ -256,6 +256,8 @@ namespace XNACommon.Particles
 					return;
 				}
 			}
+
+			mnLastParticleMade = MAX_PARTICLES;
 		}
 
 
@@ -277,7 +279,7 @@ namespace XNACommon.Particles
 
 
       			if (particles[i].active) {
-    				particles[i].lifetime += (int)(100 * lrStep);
+    				particles[i].lifetime += 100 * lrStep;
 					if ( particles[i].lifetime >= 0) {
 						particles[i].alpha += particles[i].alphadelta*lrStep;
 						if (particles[i].alpha > 255f)
