@@ -137,7 +137,7 @@ namespace XNACommon
                 XmlSerializer serializer = new XmlSerializer(typeof(List<HighScoreList>));
                 try
                 {
-                    lock (mLocalScoreLists)
+                    lock (mutex)
                     {
                         mLocalScoreLists = (List<HighScoreList>)serializer.Deserialize(stream);
                     }
@@ -330,7 +330,7 @@ namespace XNACommon
                                     mIncomingScore = mPacketReader.ReadInt32();
                                     mIncomingTable = mPacketReader.ReadInt32();
                                     mDebugString = "Receiving highscore data from " + mIncomingSender.Gamertag;
-                                    lock (mLocalScoreLists)
+                                    lock (mutex)
                                     {
                                         AddHighScoreInternal(mIncomingName, mIncomingScore, mIncomingTable);
                                     }
@@ -355,7 +355,7 @@ namespace XNACommon
                     mMutex.ReleaseMutex();
                     foreach (PendingHighScore pending in tempScores)
                     {
-                        lock (mLocalScoreLists)
+                        lock (mutex)
                         {
                             AddHighScoreInternal(pending.Score.Name, pending.Score.Score, pending.TableIndex);
                         }
@@ -538,7 +538,7 @@ namespace XNACommon
         }
         public HighScore getHighScore(int index, int tableIndex)
         {
-            lock (mLocalScoreLists)
+            lock (mutex)
             {
                 if (tableIndex < mLocalScoreLists.Count && index < mLocalScoreLists[tableIndex].mList.Count )
                 {
@@ -550,7 +550,7 @@ namespace XNACommon
         }
         public int getNumHighScores( int tableIndex )
         {
-            lock (mLocalScoreLists)
+            lock (mutex)
             {
                 if (tableIndex < mLocalScoreLists.Count)
                 {
@@ -561,7 +561,7 @@ namespace XNACommon
         }
         public int GetGlobalPosition(int lnScore, int tableIndex)
         {
-            lock (mLocalScoreLists)
+            lock (mutex)
             {
 	            if (mLocalScoreLists[tableIndex].mList.Count > 0)
 	            {
@@ -577,7 +577,7 @@ namespace XNACommon
         }
         public int GetGlobalPosition(String name, int tableIndex)
         {
-            lock (mLocalScoreLists)
+            lock (mutex)
             {
 	            for (int i = 0; i < mLocalScoreLists[tableIndex].mList.Count; i++)
 	            {

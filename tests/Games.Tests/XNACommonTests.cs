@@ -373,12 +373,11 @@ namespace Games.Tests
                     Assert.Equal(new[] { 10, 20 }, new[] { lScores.getHighScore(0, 1).Score, lScores.getHighScore(1, 1).Score });
 
                     // the score thread waits while the tables are read
-                    object lTables = typeof(HighScores).GetField("mLocalScoreLists", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lScores);
-                    lock (lTables)
+                    lock (typeof(HighScores).GetField("mutex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lScores))
                     {
                         lScores.AddHighScore("Eve", 5, 0);
                         Thread.Sleep(400);
-                        Assert.Equal(3, ((List<HighScoreList>)lTables)[0].mList.Count);
+                        Assert.Equal(3, lScores.getNumHighScores(0));
                     }
                     Assert.True(WaitFor(() => lScores.getNumHighScores(0) == 4));
                 }
