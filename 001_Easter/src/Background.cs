@@ -51,7 +51,7 @@ namespace Easter
 			GrassVerts = new VertexPositionTexture[mnNumVerts];
 			int nSegments = 128;
 			float fLength = 2500;
-			float fXAdvance = (float)fLength * 4 / nSegments;
+			float fXAdvance = fLength * 4 / nSegments;
 			float xOffs = nSegments * (fXAdvance / 4f);
 			float yOffs = -800;
 			float fZ = yOffs;
@@ -61,7 +61,6 @@ namespace Easter
 				fZ += (float)rand.NextDouble () * 7.5f;
 				float f = i;
 				f /= (float)mnNumVerts;
-				float ff = (float)(i % nSegments) / (float)nSegments;
 				temp += 1.05f / (float)nSegments * 12.5f;
 				if (temp > 1)
 				{
@@ -91,7 +90,7 @@ namespace Easter
 			TreeVerts = new VertexPositionTexture[mnNumTreeVerts];
 			int nSegments = 128;
 			float fLength = 2500;
-			float fXAdvance = (float)fLength * 4 / nSegments;
+			float fXAdvance = fLength * 4 / nSegments;
 			float xOffs = nSegments * (fXAdvance / 4f);
 			float yOffs = -1600f;
 			float fZ = yOffs;
@@ -101,7 +100,6 @@ namespace Easter
 				fZ += (float)rand.NextDouble () * 7.5f;
 				float f = i;
 				f /= (float)mnNumVerts;
-				float ff = (float)(i % nSegments) / (float)nSegments;
 				temp += 1.05f / (float)nSegments * 4.5f;
 				if (temp > 1)
 				{

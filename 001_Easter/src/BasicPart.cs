@@ -119,8 +119,8 @@ namespace Easter
             lBox = lPos * lrScale;
             if (lBox.X < -(mTexture.Width*3)) return;
             if (lBox.Y < -(mTexture.Height*3)) return;
-            if (lBox.X > 1280+(mTexture.Width*3)) return;
-            if (lBox.Y > 720+(mTexture.Height*3)) return;
+            if (lBox.X > XGraphics.mnScreenWidth+(mTexture.Width*3)) return;
+            if (lBox.Y > XGraphics.mnScreenHeight+(mTexture.Height*3)) return;
 
 
             mGame.spriteBatch.Draw(mTexture, lPos  * lrScale, null, mCol, mBody.Rotation, mOrigin, lrScale, SpriteEffects.None, 0f);

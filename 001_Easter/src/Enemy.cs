@@ -66,22 +66,22 @@ namespace Easter
                 lPosLeft.X -= 44.0f;
                 lPosRight.X += 44.0f;
 
-                Texture2D lBodyVerts = mGame.mRenderObjects.mTurtleWheel;
+                Texture2D lWheelTex = mGame.mRenderObjects.mTurtleWheel;
                 if ( leType == eEnemyType.SpikerTurtle )
                 {
-                    lBodyVerts = mGame.mRenderObjects.mSpikerWheel;
+                    lWheelTex = mGame.mRenderObjects.mSpikerWheel;
                 }
 
                 //wheels
                 mWheelL = mGame.GetFreePart();
-                mWheelL.GeneratePart( lBodyVerts );
+                mWheelL.GeneratePart( lWheelTex );
                 mWheelL.mbAutoRender = true;
 
                 mWheelL.mBody.Position = lPosLeft;
                 mWheelL.mGeom.CollisionGroup = mnUniqueID;
                 
                 mWheelR = mGame.GetFreePart();
-                mWheelR.GeneratePart( lBodyVerts );
+                mWheelR.GeneratePart( lWheelTex );
                 mWheelR.mbAutoRender = true;
 
                 mWheelR.mBody.Position = lPosRight;

@@ -439,12 +439,12 @@ namespace Easter
             if (meState == eGameState.Loading || meState == eGameState.Title)
             {
                 spriteBatch.Begin();
-                spriteBatch.Draw(mRenderObjects.mTitle, new Rectangle(0, 0, 1280, 720), Color.White);
+                spriteBatch.Draw(mRenderObjects.mTitle, new Rectangle(0, 0, XGraphics.mnScreenWidth, XGraphics.mnScreenHeight), Color.White);
                 spriteBatch.Draw(mRenderObjects.mTitleLogo, new Vector2(640 - mRenderObjects.mTitleLogo.Width / 2, 140), Color.White);
                 DrawStringWithShadow(mRenderObjects.mFont, new Vector2(640, 600), mRenderObjects.mStatusString, Color.White, 1.0f);
                 if (meState == eGameState.Loading)
                 {
-                    DrawStringWithShadow(mRenderObjects.mFont, new Vector2(640, 650), mProgression.mnStatusString, Color.White, 1.0f);
+                    DrawStringWithShadow(mRenderObjects.mFont, new Vector2(640, 650), mProgression.mStatusString, Color.White, 1.0f);
                 }
                 spriteBatch.End();
             }

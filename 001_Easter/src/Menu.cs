@@ -352,21 +352,21 @@ namespace Easter
                 if( maMenuItems[mSelectedItemIndex].mPosition.X < mGame.graphics.PreferredBackBufferWidth / 2 )
                 {
 
-                    difference = ( float )( 1500.0f * timeStep );
+                    difference = 1500.0f * timeStep;
                     // dont' overshoot
                     if( maMenuItems[mSelectedItemIndex].mPosition.X + difference > mGame.graphics.PreferredBackBufferWidth / 2 )
                     {
-                        difference = ( float )( mGame.graphics.PreferredBackBufferWidth / 2 - maMenuItems[mSelectedItemIndex].mPosition.X );
+                        difference = mGame.graphics.PreferredBackBufferWidth / 2 - maMenuItems[mSelectedItemIndex].mPosition.X;
                     }
                 }
                 else if( maMenuItems[mSelectedItemIndex].mPosition.X > mGame.graphics.PreferredBackBufferWidth / 2 )
                 {
 
-                    difference = ( float )( -1500.0f * timeStep );
+                    difference = -1500.0f * timeStep;
                     // dont' overshoot
                     if( maMenuItems[mSelectedItemIndex].mPosition.X + difference < mGame.graphics.PreferredBackBufferWidth / 2 )
                     {
-                        difference = ( float )( mGame.graphics.PreferredBackBufferWidth / 2 - maMenuItems[mSelectedItemIndex].mPosition.X );
+                        difference = mGame.graphics.PreferredBackBufferWidth / 2 - maMenuItems[mSelectedItemIndex].mPosition.X;
                     }
                 }
 
@@ -459,7 +459,7 @@ namespace Easter
             {
                 // draw the game tips
                 Color translucentColor = Color.Black;
-                translucentColor.A = ( byte )127;
+                translucentColor.A = 127;
                 Rectangle bufferSectionRect = new Rectangle( 0, topBarHeight - ( int )( topBarHeight * activeFraction ) +
                                                                 mGame.graphics.PreferredBackBufferHeight - topBarHeight,
                                                                 mGame.graphics.PreferredBackBufferWidth, topBarHeight - botBarHeight );

@@ -276,9 +276,6 @@ namespace Easter
 
         public void Render( Vector2 lCamPos )
         {
-            int mFrame;
-            mFrame = mnBaseFrame;
-            mFrame += (int)(mnUpdates / mrAnimRate) % 8;
             Vector2 mPos;
             float mRotation;
             float mScale;
@@ -409,7 +406,7 @@ namespace Easter
                         mPos.X = mPart.mBody.Position.X;
                         mPos.Y = mPart.mBody.Position.Y;
                         mGame.mParticleSystem.AddExpandingParticle(mPos, mStarVelocity, mGame.mRenderObjects.mStar, true, true, 0.5f, 2.0f, Color.White.ToVector4(), 0, 256f, 0.1f);
-                        mGame.mParticleSystem.maParticle[mGame.mParticleSystem.mnLastPart].mRotSpeed = ((float)i / 40f);
+                        mGame.mParticleSystem.maParticle[mGame.mParticleSystem.mnLastPart].mRotSpeed = (i / 40f);
                         mGame.mParticleSystem.maParticle[mGame.mParticleSystem.mnLastPart].mGravityDir = new Vector3(0, 64, 0);
                     }
                 }
@@ -429,12 +426,10 @@ namespace Easter
 
             mnUpdates++;
 
-            GamePadThumbSticks mSticks;
-            mSticks = mState.ThumbSticks;
 
 
             Vector2 mDir;
-            mDir = mSticks.Left;
+            mDir = mState.ThumbSticks.Left;
 
             float mrCameraModSpeed = 2;
             if (mState.IsButtonDown(Buttons.DPadLeft) == true)
@@ -502,7 +497,7 @@ namespace Easter
                     mLeftEarStartAngleJoint.MaxImpulse = mrMinImpulse;
                 }
                 mLeftEarEndAngleJoint.TargetAngle = -1.57f;
-                mLeftEarStartAngleJoint.TargetAngle = -1.57f + (0.2f + (float)Math.Sin((double)(mnUpdates / 100f)) * 0.135f);
+                mLeftEarStartAngleJoint.TargetAngle = -1.57f + (0.2f + (float)Math.Sin(mnUpdates / 100f) * 0.135f);
 
 
                 mRightEarEndAngleJoint.MaxImpulse *= 0.1f;
@@ -517,13 +512,11 @@ namespace Easter
                     mRightEarStartAngleJoint.MaxImpulse = mrMinImpulse;
                 }
                 mRightEarEndAngleJoint.TargetAngle = 1.57f;
-                mRightEarStartAngleJoint.TargetAngle = 1.57f - (0.2f + (float)Math.Cos((double)(mnUpdates / 120f)) * 0.135f);
+                mRightEarStartAngleJoint.TargetAngle = 1.57f - (0.2f + (float)Math.Cos(mnUpdates / 120f) * 0.135f);
 
             }
             float mrHandRotation;
-            GamePadThumbSticks mHandStick;
-            mHandStick = mState.ThumbSticks;
-            mrHandRotation = mHandStick.Right.X;
+            mrHandRotation = mState.ThumbSticks.Right.X;
 
             float mrHandDir;
             mrHandDir = mHandSpring.TargetAngle - mrHandRotation;
@@ -568,9 +561,7 @@ namespace Easter
             mrLinear = 0;
             if (mState.IsButtonUp(Buttons.X) == true)
             {
-                KeyboardState mKeyboardState;
-                mKeyboardState = Keyboard.GetState();
-                if (mKeyboardState.IsKeyUp(Keys.B) == true)
+                if (Keyboard.GetState().IsKeyUp(Keys.B) == true)
                 {
                     if (mPart.mBody.AngularVelocity > mrDesiredTorque)
                     {

@@ -68,7 +68,7 @@ namespace Easter
 
         int mnTotalEggsCollected;
 
-        int mnEggsEggsToCollect;
+        int mnEggsToCollect;
 
         int mnPhysicsCollectEggs;
         int mnPhysicsCollectedEggs;
@@ -77,7 +77,7 @@ namespace Easter
 
         bool mbInitalParse;
 
-        public string mnStatusString;
+        public string mStatusString;
 
         public int mNumTotalLevels;
 
@@ -90,7 +90,7 @@ namespace Easter
 
             XNALog.Init("Easter");
 
-            mnStatusString = "Initialising...";
+            mStatusString = "Initialising...";
             mDevice = null;
 
             mnTowerWidth = 3;
@@ -249,16 +249,16 @@ namespace Easter
             // Should really do this recursively but can't be bothered!
             if (mNumTotalLevels < mInfo.Length)
             {
-                mnStatusString = "Parsing level " + mNumTotalLevels.ToString() + "/" + mInfo.Length.ToString();
+                mStatusString = "Parsing level " + mNumTotalLevels.ToString() + "/" + mInfo.Length.ToString();
 
                 FileInfo fi = mInfo[mNumTotalLevels];
-                XNALog.debug("Found [" + (fi).Name + "]\n");
+                XNALog.debug("Found [" + fi.Name + "]\n");
                 maLevelData[mNumTotalLevels] = new LevelData();
                 maLevelData[mNumTotalLevels].mLevelData = new XNAMappyLoader();
-                maLevelData[mNumTotalLevels].mLevelData.Load("Content//ArcadeLevels//" + (fi).Name, 2, 1);
+                maLevelData[mNumTotalLevels].mLevelData.Load("Content//ArcadeLevels//" + fi.Name, 2, 1);
                 maLevelData[mNumTotalLevels].CountEggs();
                 // Hmm, should I assign score here once, or repeatedly, as the game runs , to give instant updates?
-                maLevelData[mNumTotalLevels].mName = (fi).Name.Substring(0, (fi).Name.Length - 4);
+                maLevelData[mNumTotalLevels].mName = fi.Name.Substring(0, fi.Name.Length - 4);
                 maLevelData[mNumTotalLevels].mbLoaded = true;
                 maLevelData[mNumTotalLevels].mbAssigned = false;
                 maLevelData[mNumTotalLevels].mbSlotFree = false;
@@ -271,7 +271,7 @@ namespace Easter
             // Find hardest, and store it
             int hardest = FindHardestDifficulty(this.mNumTotalLevels);
 
-            int lnTowerHeight = (int)((mNumTotalLevels / mnTowerWidth) + (mNumTotalLevels % mnTowerWidth));
+            int lnTowerHeight = (mNumTotalLevels / mnTowerWidth) + (mNumTotalLevels % mnTowerWidth);
             this.mnTowerHeight = lnTowerHeight;
             mProgressionData = new LevelData[mnTowerWidth, lnTowerHeight];
             mnMinEggs = new int[lnTowerHeight];
@@ -404,30 +404,29 @@ namespace Easter
 
 
             // Poorly structured - sorry!
-            int lNum = (int)0;
-            return lNum;
+            return 0;
         }
 
         void AssignThisTower(int lnHardest, int lnTowerHeight, int i)
         {
             // Find a Free Tower slot
-            LevelData lele = GetFreeTowerSlot(lnTowerHeight, lnHardest, maLevelData[i].mnEstimatedDifficulty, lnTowerHeight - 1);
+            LevelData lSlot = GetFreeTowerSlot(lnTowerHeight, lnHardest, maLevelData[i].mnEstimatedDifficulty, lnTowerHeight - 1);
 
-            lele.mbSlotFree = false;
-            lele.mLevelData = maLevelData[i].mLevelData;
-            lele.mName = maLevelData[i].mName;
+            lSlot.mbSlotFree = false;
+            lSlot.mLevelData = maLevelData[i].mLevelData;
+            lSlot.mName = maLevelData[i].mName;
 
             maLevelData[i].mbAssigned = true;
-            lele.CountEggs();
+            lSlot.CountEggs();
             
             // Locked up tower tiles
-            lele.mbLocked = true;
-            lele.mrUnlockIn = -999.9f;
+            lSlot.mbLocked = true;
+            lSlot.mrUnlockIn = -999.9f;
 
-            lele.mnEggsNeededToUnlock = this.mnAssignedHeight;
+            lSlot.mnEggsNeededToUnlock = this.mnAssignedHeight;
 
             // Need to buff them up now!
-            lele.mnEggsLeftOnLevel = maLevelData[i].mnTotalEggsOnLevel;
+            lSlot.mnEggsLeftOnLevel = maLevelData[i].mnTotalEggsOnLevel;
         }
 
         /// <summary>
@@ -468,7 +467,6 @@ namespace Easter
             randomHeight += lnStartHeight;
 
             // Make sure the height is in bounds
-            float test = ((float)lnThisDifficulty / (float)lnHardest);
             if (randomHeight < 0)
             {
                 randomHeight = 0;
@@ -617,13 +615,13 @@ namespace Easter
         void CountUpCollectedEggs()
         {// Ensure that total eggs to collect and total eggs collected match level data. 
             mnTotalEggsCollected = 0;
-            mnEggsEggsToCollect = 0;
+            mnEggsToCollect = 0;
             mnTotalScore = 0;
             for (int linkHeight = 0; linkHeight < this.mnTowerHeight; linkHeight++)
             {
                 for (int n = 0; n < this.mnTowerWidth; n++)
                 {
-                    this.mnEggsEggsToCollect += this.mProgressionData[n, linkHeight].mnEggsLeftOnLevel;
+                    this.mnEggsToCollect += this.mProgressionData[n, linkHeight].mnEggsLeftOnLevel;
                     this.mnTotalEggsCollected += this.mProgressionData[n, linkHeight].mnTotalEggsOnLevel -
                                                  this.mProgressionData[n, linkHeight].mnEggsLeftOnLevel;
 
@@ -632,7 +630,7 @@ namespace Easter
 
             }
 
-            mnPhysicsCollectEggs = mnEggsEggsToCollect;
+            mnPhysicsCollectEggs = mnEggsToCollect;
             mnPhysicsCollectedEggs = mnTotalEggsCollected;
 
         }
@@ -670,7 +668,7 @@ namespace Easter
 
             mGame.mRenderObjects.mEffectTrippy.Begin();
             mGame.mRenderObjects.mEffectTrippy.CurrentTechnique.Passes[0].Begin();
-            mGame.spriteBatch.Draw(mGame.mRenderObjects.mProgressionBack, new Rectangle(0, 0, 1280, 720), Color.White);
+            mGame.spriteBatch.Draw(mGame.mRenderObjects.mProgressionBack, new Rectangle(0, 0, XGraphics.mnScreenWidth, XGraphics.mnScreenHeight), Color.White);
             mGame.spriteBatch.End();
             mGame.mRenderObjects.mEffectTrippy.CurrentTechnique.Passes[0].End();
             mGame.mRenderObjects.mEffectTrippy.End();
@@ -817,7 +815,7 @@ namespace Easter
                         // Kind of fkced up centering
                         l.X = v.X - (64.0f + w * 2);
                         l.X += w / 1;
-                        l.X -= ((float)eggDiff / (float)2) * (w);
+                        l.X -= ((float)eggDiff / 2) * w;
 
                         if (eggDiff > 0)
                         {
@@ -933,7 +931,7 @@ namespace Easter
 
             // Draw stats above everything else!
 
-            int lnTotalEggs = this.mnTotalEggsCollected + this.mnEggsEggsToCollect;
+            int lnTotalEggs = this.mnTotalEggsCollected + this.mnEggsToCollect;
 
             mGame.DrawStringWithBoxShadow(mGame.mRenderObjects.mFont, new Vector2(640.0f, 144.0f),
                 "Collected " + mnTotalEggsCollected.ToString() + " / " + lnTotalEggs + " Eggs.", Color.White, 1.0f);
@@ -946,7 +944,7 @@ namespace Easter
             if (this.mProgressionData[mnPlayerX, mnPlayerY] != null && this.mProgressionData[mnPlayerX, mnPlayerY].mName != null)
             {
                 mGame.DrawStringWithBoxShadow(mGame.mRenderObjects.mFont, new Vector2(640.0f, 96.0f),
-                    this.mProgressionData[mnPlayerX, mnPlayerY].mName.ToString(), Color.White, 1.0f);
+                    this.mProgressionData[mnPlayerX, mnPlayerY].mName, Color.White, 1.0f);
             }
 
             // High Score Tally
@@ -1008,7 +1006,7 @@ namespace Easter
             }
 
 
-            float start = 1280 / 2;
+            float start = XGraphics.mnScreenWidth / 2;
 
             Vector2 pos = new Vector2(start, mrScoreHeight);
 
@@ -1080,8 +1078,7 @@ namespace Easter
                     if ((i < this.mnTotalHighScores - 1) && (i >= 0))
                     {
                         pos2 += 36;
-                        int value = i + 1;
-                        lStr = value.ToString() + " : " + mGame.mHighScores.getHighScore(i, 0).Name + " : " + mGame.mHighScores.getHighScore(i, 0).Score + ".";
+                        lStr = (i + 1).ToString() + " : " + mGame.mHighScores.getHighScore(i, 0).Name + " : " + mGame.mHighScores.getHighScore(i, 0).Score + ".";
 
 
                         mGame.DrawStringWithBoxShadow(mGame.mRenderObjects.mFont, new Vector2(start, pos.Y + 300 + pos2), lStr, lCol, fScale);

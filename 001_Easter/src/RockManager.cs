@@ -125,9 +125,7 @@ namespace Easter
                 {
                     if (maRocks[lX, lY] != null)
                     {
-                        Vector2 lPos;
-                        lPos = maRocks[lX, lY].mPos;
-                        mGame.spriteBatch.Draw(mGame.mLevelTex,lPos - lCamera, mCoord.GetSprite (maRocks[lX, lY].mnIndex) ,Color.White);
+                        mGame.spriteBatch.Draw(mGame.mLevelTex,maRocks[lX, lY].mPos - lCamera, mCoord.GetSprite (maRocks[lX, lY].mnIndex) ,Color.White);
                     }
                 }
             }
