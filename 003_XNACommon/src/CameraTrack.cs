@@ -89,7 +89,7 @@ namespace XNACommon
 
 			for (int a = 0; a < V_MAX_CAMERA_NODES; a++)
 			{
-				mTrackData.AddNode(lPos, lTarg, ((float)a) * 10f);
+				mTrackData.AddNode(lPos, lTarg, a * 10f);
 			}
 
 			mnNumNodes = V_MAX_CAMERA_NODES;
@@ -137,8 +137,8 @@ namespace XNACommon
 
         public void SaveToDisk()
         {
-            using StorageContainer mContainer = mDevice.OpenContainer("X-Fighter");
-			string filename = Path.Combine(mContainer.Path, mCameraTrackFileName);
+            using StorageContainer lContainer = mDevice.OpenContainer("X-Fighter");
+			string filename = Path.Combine(lContainer.Path, mCameraTrackFileName);
 
 			using FileStream stream = File.Open(filename, FileMode.Create);
 			XmlSerializer serializer = new XmlSerializer(typeof(CameraTrackData));
@@ -149,8 +149,8 @@ namespace XNACommon
 
         public void LoadFromDisk()
          {
-             using StorageContainer mContainer = mDevice.OpenContainer("X-Fighter");
-			string filename = Path.Combine(mContainer.Path, mCameraTrackFileName);
+             using StorageContainer lContainer = mDevice.OpenContainer("X-Fighter");
+			string filename = Path.Combine(lContainer.Path, mCameraTrackFileName);
 
 			if (!File.Exists(filename))
 			{
@@ -314,14 +314,14 @@ namespace XNACommon
 				{
 					if (mrTrackTime > mTrackData.maNodes[mnCurrentNode].mTime)
 					{
-						float llrMag = (mrTrackTime - mTrackData.maNodes[mnCurrentNode].mTime) / 200f;
+						float lrMag = (mrTrackTime - mTrackData.maNodes[mnCurrentNode].mTime) / 200f;
 
-						if (llrMag < 0.2f)
+						if (lrMag < 0.2f)
 						{
-							llrMag = 0.2f;
+							lrMag = 0.2f;
 						}
 
-						mrTrackTime -= llrMag;
+						mrTrackTime -= lrMag;
 					}
 					else
 					{
@@ -340,14 +340,14 @@ namespace XNACommon
 				{
 					if (mrTrackTime < mTrackData.maNodes[mnNextNode].mTime)
 					{
-						float llrMag = (mTrackData.maNodes[mnNextNode].mTime - mrTrackTime) / 200f;
+						float lrMag = (mTrackData.maNodes[mnNextNode].mTime - mrTrackTime) / 200f;
 
-						if (llrMag < 0.2f)
+						if (lrMag < 0.2f)
 						{
-							llrMag = 0.2f;
+							lrMag = 0.2f;
 						}
 
-						mrTrackTime += llrMag;
+						mrTrackTime += lrMag;
 					}
 					else
 					{

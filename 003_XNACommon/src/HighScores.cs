@@ -48,7 +48,7 @@ namespace XNACommon
 
             mHighEndian = true;
             mCurrentScoreSendIndex = 0;
-            mutex = new Mutex();
+            mScoreListsMutex = new Mutex();
             mPacketWriter = new PacketWriter();
             mPacketReader = new PacketReader();
 
@@ -137,7 +137,7 @@ namespace XNACommon
                 XmlSerializer serializer = new XmlSerializer(typeof(List<HighScoreList>));
                 try
                 {
-                    lock (mutex)
+                    lock (mScoreListsMutex)
                     {
                         mLocalScoreLists = (List<HighScoreList>)serializer.Deserialize(stream);
                     }
@@ -330,7 +330,7 @@ namespace XNACommon
                                     mIncomingScore = mPacketReader.ReadInt32();
                                     mIncomingTable = mPacketReader.ReadInt32();
                                     mDebugString = "Receiving highscore data from " + mIncomingSender.Gamertag;
-                                    lock (mutex)
+                                    lock (mScoreListsMutex)
                                     {
                                         AddHighScoreInternal(mIncomingName, mIncomingScore, mIncomingTable);
                                     }
@@ -355,7 +355,7 @@ namespace XNACommon
                     mMutex.ReleaseMutex();
                     foreach (PendingHighScore pending in tempScores)
                     {
-                        lock (mutex)
+                        lock (mScoreListsMutex)
                         {
                             AddHighScoreInternal(pending.Score.Name, pending.Score.Score, pending.TableIndex);
                         }
@@ -417,13 +417,11 @@ namespace XNACommon
         }
         int GetCurrentScore(String name, int tableIndex)
         {
-            int score = 0;
             foreach (HighScore hs in mLocalScoreLists[tableIndex].mList)
             {
                 if (hs.Name == name)
                 {
-                    score = hs.Score;
-                    return score;
+                    return hs.Score;
                 }
             }
             // Give Error If Name not found...
@@ -513,13 +511,13 @@ namespace XNACommon
                 }
 
                 // Check for duplicates and remove those too...
-                int count1 = 0;
+                int lnNameCount = 0;
                 for (i = 0; i < mLocalScoreLists[tableIndex].mList.Count; )
                 {
                     if (mLocalScoreLists[tableIndex] != null && mLocalScoreLists[tableIndex].mList[i] != null && mLocalScoreLists[tableIndex].mList[i].Name == name)
                     {
-                        count1++;
-                        if (count1 > 1)
+                        lnNameCount++;
+                        if (lnNameCount > 1)
                         {
                             mLocalScoreLists[tableIndex].mList.RemoveAt(i);
                         }
@@ -538,7 +536,7 @@ namespace XNACommon
         }
         public HighScore getHighScore(int index, int tableIndex)
         {
-            lock (mutex)
+            lock (mScoreListsMutex)
             {
                 if (tableIndex < mLocalScoreLists.Count && index < mLocalScoreLists[tableIndex].mList.Count )
                 {
@@ -550,7 +548,7 @@ namespace XNACommon
         }
         public int getNumHighScores( int tableIndex )
         {
-            lock (mutex)
+            lock (mScoreListsMutex)
             {
                 if (tableIndex < mLocalScoreLists.Count)
                 {
@@ -561,7 +559,7 @@ namespace XNACommon
         }
         public int GetGlobalPosition(int lnScore, int tableIndex)
         {
-            lock (mutex)
+            lock (mScoreListsMutex)
             {
 	            if (mLocalScoreLists[tableIndex].mList.Count > 0)
 	            {
@@ -577,7 +575,7 @@ namespace XNACommon
         }
         public int GetGlobalPosition(String name, int tableIndex)
         {
-            lock (mutex)
+            lock (mScoreListsMutex)
             {
 	            for (int i = 0; i < mLocalScoreLists[tableIndex].mList.Count; i++)
 	            {
@@ -613,7 +611,7 @@ namespace XNACommon
 
         private List<PendingHighScore> mPendingScores;
 
-        private Mutex mutex;
+        private Mutex mScoreListsMutex;
 
         private Thread mScoreUpdateThread;
 

@@ -77,7 +77,7 @@ namespace XNACommon
                 mSourceRectangle = XNAUVCoord.GetSprite(mSpriteTexture.Width, mSpriteTexture.Height, mSpriteTexture.Width, mSpriteTexture.Height, 0);
             }
             mrScale = lrScale;
-            mbActive = (!(mSpriteTexture == null));
+            mbActive = mSpriteTexture != null;
             mModel = null; // not currently supported
             mbFaceDir = false;
 

@@ -9,7 +9,7 @@ namespace XNACommon
 {
 	public class PG2DParticleSystem
 	{
-		private int V_NUM_PARTICLES = 1024;
+		private int mnNumParticles = 1024;
 
         public float mCurrentViewportWidth = 1280f;
         public float mCurrentViewportHeight = 720f;
@@ -41,7 +41,7 @@ namespace XNACommon
 		
 		public void Init(float lAspectRatio, ContentManager lContent, SpriteBatch lSpriteBatch, int ParticleCount)
 		{
-			V_NUM_PARTICLES = ParticleCount;
+			mnNumParticles = ParticleCount;
 			
 			mnUpdates = 0;
 
@@ -51,10 +51,10 @@ namespace XNACommon
 
             mContent = lContent;
 
-            maParticle = new PG2DParticle[V_NUM_PARTICLES];
+            maParticle = new PG2DParticle[mnNumParticles];
             mFreeParticles = new Queue<PG2DParticle>();
 			
-            for (int a = 0; a < V_NUM_PARTICLES; a++)
+            for (int a = 0; a < mnNumParticles; a++)
 			{
                 maParticle[a] = new PG2DParticle();
                 maParticle[a].Init(lContent, lAspectRatio);
@@ -78,7 +78,7 @@ namespace XNACommon
 		
 		public void reset()
 		{
-			for (int i=0; i<V_NUM_PARTICLES; i++)
+			for (int i=0; i<mnNumParticles; i++)
 			{
 				if (maParticle[i].mbActive == true)
 				{
@@ -91,7 +91,7 @@ namespace XNACommon
 
 		public float getNumUsedParticles()
 		{
-			return V_NUM_PARTICLES - mFreeParticles.Count;
+			return mnNumParticles - mFreeParticles.Count;
 		}
 
 		public void Load()
@@ -106,7 +106,7 @@ namespace XNACommon
 			
 			mnActiveParticles = 0;
 
-			for (int a = 0; a < V_NUM_PARTICLES; a++)
+			for (int a = 0; a < mnNumParticles; a++)
 			{
 				if (maParticle[a].mbActive == true)
 				{
@@ -152,7 +152,7 @@ namespace XNACommon
 			mSpriteBatch.Begin(lBlend, lSort, SaveStateMode.None);
 			Color lCol;
 			PG2DParticle lPart = null;
-			for (int a = 0; a < V_NUM_PARTICLES; a++)
+			for (int a = 0; a < mnNumParticles; a++)
 			{
                 lPart = maParticle[a];
                 bool lbDo = true;
@@ -192,21 +192,21 @@ namespace XNACommon
 						}
 					}
 
-					float llrAlpha = lPart.mrAlpha + lPart.mrBaseAlpha;
+					float lrAlpha = lPart.mrAlpha + lPart.mrBaseAlpha;
 
-					if (llrAlpha <= 0f)
+					if (lrAlpha <= 0f)
 					{
 						lPart.mbActive = false;
 						mFreeParticles.Enqueue(lPart);
 					}
 					else if (lbDo)
 					{
-						if (llrAlpha > 255.0f)
+						if (lrAlpha > 255.0f)
 						{
-							llrAlpha = 255.0f;
+							lrAlpha = 255.0f;
 						}
 
-						lPart.mColor.W = llrAlpha / 255.0f;
+						lPart.mColor.W = lrAlpha / 255.0f;
 
 						lCol = new Color(lPart.mColor);
 
@@ -229,7 +229,7 @@ namespace XNACommon
 
 			Color lCol;
 			PG2DParticle lPart = null;
-			for (int a = 0; a < V_NUM_PARTICLES; a++)
+			for (int a = 0; a < mnNumParticles; a++)
 			{
                 lPart = maParticle[a];
 
@@ -250,21 +250,21 @@ namespace XNACommon
 						continue;
 					}
 
-					float llrAlpha = lPart.mrAlpha + lPart.mrBaseAlpha;
+					float lrAlpha = lPart.mrAlpha + lPart.mrBaseAlpha;
 
-					if (llrAlpha <= 0f)
+					if (lrAlpha <= 0f)
 					{
 						lPart.mbActive = false;
 						mFreeParticles.Enqueue(lPart);
 					}
 					else
 					{
-						if (llrAlpha > 255.0f)
+						if (lrAlpha > 255.0f)
 						{
-							llrAlpha = 255.0f;
+							lrAlpha = 255.0f;
 						}
 
-						lPart.mColor.W = llrAlpha / 255.0f;
+						lPart.mColor.W = lrAlpha / 255.0f;
 
 						lCol = new Color(lPart.mColor);
 
@@ -341,7 +341,7 @@ namespace XNACommon
 			PG2DParticle particle = null;
 			
 			
-			for(int i = 0; i < V_NUM_PARTICLES; i++)
+			for(int i = 0; i < mnNumParticles; i++)
 			{
 				particle = maParticle[i];
 				
@@ -350,7 +350,7 @@ namespace XNACommon
 					pct_x = (float)mRand.NextDouble();
 					pct_y = (float)mRand.NextDouble();
 					
-					Vector3 newForce = new Vector3((float)(minX + (maxX - minX) * pct_x),(float)(minY + (maxY - minY) * pct_y), 0f);
+					Vector3 newForce = new Vector3(minX + (maxX - minX) * pct_x,minY + (maxY - minY) * pct_y, 0f);
 					
 					particle.mMomentum = newForce;
 				}
@@ -362,7 +362,7 @@ namespace XNACommon
 			PG2DParticle particle = null;
 			
 			
-			for(int i = 0; i < V_NUM_PARTICLES; i++)
+			for(int i = 0; i < mnNumParticles; i++)
 			{
 				particle = maParticle[i];
 				
@@ -377,7 +377,7 @@ namespace XNACommon
 					}
 					
 					float pct_scale = (float)mRand.NextDouble();
-					float scale = (float)(minVel + (maxVel - minVel) * pct_scale);
+					float scale = minVel + (maxVel - minVel) * pct_scale;
 					
 					particle.mMomentum = new Vector3(diff * scale,1f);
 				}

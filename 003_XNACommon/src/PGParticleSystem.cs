@@ -102,7 +102,7 @@ namespace XNACommon
 
             Matrix projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), mAspectRatio, 1, 10000.0f);
             Matrix view = Matrix.CreateLookAt(mCamPos, mCamTarg, Vector3.Up);
-            Matrix mRotMat = Matrix.CreateRotationX(lRot.X) * Matrix.CreateRotationY(lRot.Y) * Matrix.CreateRotationZ(lRot.Z);
+            Matrix lRotMat = Matrix.CreateRotationX(lRot.X) * Matrix.CreateRotationY(lRot.Y) * Matrix.CreateRotationZ(lRot.Z);
 
             foreach (ModelMesh mesh in m.Meshes)
             {
@@ -115,7 +115,7 @@ namespace XNACommon
                     effect.View = view;
                     effect.Projection = projection;
                     
-                    effect.World = mRotMat * transforms[mesh.ParentBone.Index] * Matrix.CreateTranslation(lPos);
+                    effect.World = lRotMat * transforms[mesh.ParentBone.Index] * Matrix.CreateTranslation(lPos);
                 }
                 mesh.Draw();
             }

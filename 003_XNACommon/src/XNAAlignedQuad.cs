@@ -41,20 +41,20 @@ namespace XNACommon
 		        |/|	 /|
 		        |0-----3|
 	        */
-            float mMinX = -lWidth;
-            float mMaxX = lWidth;
-            float mStartX = lStartPos.X;
-            float mStartZ = lStartPos.Z;
-            float mEndX = lEndPos.X;
-            float mEndZ = lEndPos.Z;
+            float lrMinY = -lWidth;
+            float lrMaxY = lWidth;
+            float lrStartX = lStartPos.X;
+            float lrStartZ = lStartPos.Z;
+            float lrEndX = lEndPos.X;
+            float lrEndZ = lEndPos.Z;
 
 
-            quadVerts[(int)0] = new VertexPositionTexture(new Vector3(mStartX, mMinX, mStartZ), new Vector2(1, 0));
-            quadVerts[(int)1] = new VertexPositionTexture(new Vector3(mStartX, mMaxX, mStartZ), new Vector2(0, 0));
-            quadVerts[(int)2] = new VertexPositionTexture(new Vector3(mEndX, mMaxX, mEndZ), new Vector2(0, 1));
-            quadVerts[(int)3] = new VertexPositionTexture(new Vector3(mEndX, mMaxX, mEndZ), new Vector2(0, 1));
-            quadVerts[(int)4] = new VertexPositionTexture(new Vector3(mEndX, mMinX, mEndZ), new Vector2(1, 1));
-            quadVerts[(int)5] = new VertexPositionTexture(new Vector3(mStartX, mMinX, mStartZ), new Vector2(1, 0));
+            quadVerts[0] = new VertexPositionTexture(new Vector3(lrStartX, lrMinY, lrStartZ), new Vector2(1, 0));
+            quadVerts[1] = new VertexPositionTexture(new Vector3(lrStartX, lrMaxY, lrStartZ), new Vector2(0, 0));
+            quadVerts[2] = new VertexPositionTexture(new Vector3(lrEndX, lrMaxY, lrEndZ), new Vector2(0, 1));
+            quadVerts[3] = new VertexPositionTexture(new Vector3(lrEndX, lrMaxY, lrEndZ), new Vector2(0, 1));
+            quadVerts[4] = new VertexPositionTexture(new Vector3(lrEndX, lrMinY, lrEndZ), new Vector2(1, 1));
+            quadVerts[5] = new VertexPositionTexture(new Vector3(lrStartX, lrMinY, lrStartZ), new Vector2(1, 0));
         }
         public void Render()
         {

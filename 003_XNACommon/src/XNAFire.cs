@@ -49,9 +49,8 @@ namespace XNACommon
 
         public void RenderFire(Model lModel, float lrDamage, Vector3 lPos, Vector3 lRotation, Matrix WVPMatrix)
         {
-            int molCount = lModel.Meshes.Count;
             Vector3 lCenter;
-            int mFireCount = 0;
+            int lnFireCount = 0;
 
             float lrFireHeight = .5f * lrDamage;
 
@@ -59,12 +58,11 @@ namespace XNACommon
             foreach (ModelMesh mesh in lModel.Meshes)
             {
                 lCenter = mesh.BoundingSphere.Center;
-                mFireEffect.Parameters["xTime"].SetValue(0.1f * mrTime + mFireCount);
-                Matrix lRotMat = Matrix.CreateRotationX(lRotation.X) * Matrix.CreateRotationY(lRotation.Y) * Matrix.CreateRotationZ(lRotation.Z);
+                mFireEffect.Parameters["xTime"].SetValue(0.1f * mrTime + lnFireCount);
 
                 RenderAFire( lPos, lCenter, WVPMatrix, new Vector3(.5071f * mrFireScale, lrFireHeight * mrFireScale, .820721f * mrFireScale), lRotation);
 
-                mFireCount++;
+                lnFireCount++;
             }
         }
 
@@ -122,15 +120,15 @@ namespace XNACommon
             float lrFireDepthA = lPos.Z + 0;
             float lrFireDepthB = lPos.Z - 0;
 
-            fireVertices[(int)1] = new VertexPositionTexture(new Vector3(lrFireWidthLeft, lrFireHeightTop, lrFireDepthA), new Vector2(0, 0));
-            fireVertices[(int)2] = new VertexPositionTexture(new Vector3(lrFireWidthLeft, lrFireHeightBottom, lrFireDepthB), new Vector2(0, 1));
-            fireVertices[(int)0] = new VertexPositionTexture(new Vector3(lrFireWidthRight, lrFireHeightTop, lrFireDepthA), new Vector2(1, 0));
+            fireVertices[1] = new VertexPositionTexture(new Vector3(lrFireWidthLeft, lrFireHeightTop, lrFireDepthA), new Vector2(0, 0));
+            fireVertices[2] = new VertexPositionTexture(new Vector3(lrFireWidthLeft, lrFireHeightBottom, lrFireDepthB), new Vector2(0, 1));
+            fireVertices[0] = new VertexPositionTexture(new Vector3(lrFireWidthRight, lrFireHeightTop, lrFireDepthA), new Vector2(1, 0));
 
 
 
-            fireVertices[(int)3] = new VertexPositionTexture(new Vector3(lrFireWidthLeft, lrFireHeightBottom, lrFireDepthB), new Vector2(0, 1));
-            fireVertices[(int)4] = new VertexPositionTexture(new Vector3(lrFireWidthRight, lrFireHeightBottom, lrFireDepthB), new Vector2(1, 1));
-            fireVertices[(int)5] = new VertexPositionTexture(new Vector3(lrFireWidthRight, lrFireHeightTop, lrFireDepthA), new Vector2(1, 0));
+            fireVertices[3] = new VertexPositionTexture(new Vector3(lrFireWidthLeft, lrFireHeightBottom, lrFireDepthB), new Vector2(0, 1));
+            fireVertices[4] = new VertexPositionTexture(new Vector3(lrFireWidthRight, lrFireHeightBottom, lrFireDepthB), new Vector2(1, 1));
+            fireVertices[5] = new VertexPositionTexture(new Vector3(lrFireWidthRight, lrFireHeightTop, lrFireDepthA), new Vector2(1, 0));
         }
     }
 

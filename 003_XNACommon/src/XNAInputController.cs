@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using System.Linq;
 
 
 
@@ -105,11 +104,11 @@ namespace XNACommon
 
         public XNAInputController()
         {
-            mPlayerInputDataThisFrame = new XNAInputData[(int)4];
-            mPlayerInputDataLastFrame = new XNAInputData[(int)4];
-            mPadRumble                = new XNAPadRumble[(int)4];
+            mPlayerInputDataThisFrame = new XNAInputData[4];
+            mPlayerInputDataLastFrame = new XNAInputData[4];
+            mPadRumble                = new XNAPadRumble[4];
 
-            for (int i = 0; i < (int)4; ++i)
+            for (int i = 0; i < 4; ++i)
             {
                 mPlayerInputDataThisFrame[i] = new XNAInputData();
                 mPlayerInputDataLastFrame[i] = new XNAInputData();
@@ -149,7 +148,7 @@ namespace XNACommon
         {
             mKeyboardStateLastFrame = mKeyboardState;
             mKeyboardState = Keyboard.GetState();
-            for (int i = 0; i < (int)4; ++i)
+            for (int i = 0; i < 4; ++i)
             {
                 updateLastFrameValues(i);
 
@@ -261,13 +260,13 @@ namespace XNACommon
         
         private bool isPlayerIndexValid(int index)
         {
-            return index >= 0 && index < (int)4;
+            return index >= 0 && index < 4;
         }
 
 
         public void RumblePad(int playerIndex,float time, float leftMotor, float rightMotor)
         {
-            if (playerIndex >= 0 && playerIndex < mPadRumble.Count())
+            if (playerIndex >= 0 && playerIndex < mPadRumble.Length)
             {
                 mPadRumble[playerIndex].ShakePad(time, leftMotor, rightMotor);
             }
@@ -275,7 +274,7 @@ namespace XNACommon
 
         public void StopRumble(int playerIndex)
         {
-            if (playerIndex >= 0 && playerIndex < mPadRumble.Count())
+            if (playerIndex >= 0 && playerIndex < mPadRumble.Length)
             {
                 mPadRumble[playerIndex].Stop();
             }

@@ -52,7 +52,7 @@ namespace XNACommon
             mnTileX = 32;
             mnTileY = 32;
  
-            lLevelName = (Path.Combine(Microsoft.Xna.Framework.Storage.StorageContainer.TitleLocation, lLevelName ));
+            lLevelName = Path.Combine(Microsoft.Xna.Framework.Storage.StorageContainer.TitleLocation, lLevelName );
             using FileStream lFile = new FileStream(lLevelName, FileMode.Open, FileAccess.Read);
             mFileStream = new BinaryReader(lFile);
 

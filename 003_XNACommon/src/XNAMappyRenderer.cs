@@ -198,7 +198,7 @@ namespace XNACommon
 			{
 				if (mbRenderThisLayer[i] == true)
 				{
-                    Render((float)lScrollX, (float)lScrollY, i);
+                    Render(lScrollX, lScrollY, i);
 				}
 			}
 		}

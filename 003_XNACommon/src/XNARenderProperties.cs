@@ -117,7 +117,7 @@ namespace XNACommon
 			Vector3 displac;
 
 			
-		    float rate = (mrTrackRate);
+		    float rate = mrTrackRate;
 
 
 			displac = (mCurrCameraPos - mTargCameraPos)/rate;

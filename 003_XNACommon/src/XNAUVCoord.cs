@@ -71,12 +71,12 @@ namespace XNACommon
         {
             int horsize = TexX/SpriteX;
             int versize = TexY/SpriteY;
-            int y = SpriteIndex % horsize;
-            int x = SpriteIndex / horsize;
+            int lnColumn = SpriteIndex % horsize;
+            int lnRow = SpriteIndex / horsize;
             
             Rectangle UVSprite = new Rectangle( // start inside atlas.
-                                                y * SpriteX,
-                                                x * SpriteY,
+                                                lnColumn * SpriteX,
+                                                lnRow * SpriteY,
                                                 SpriteX,
                                                 SpriteY );
             return UVSprite;

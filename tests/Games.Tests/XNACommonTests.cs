@@ -373,7 +373,7 @@ namespace Games.Tests
                     Assert.Equal(new[] { 10, 20 }, new[] { lScores.getHighScore(0, 1).Score, lScores.getHighScore(1, 1).Score });
 
                     // the score thread waits while the tables are read
-                    lock (typeof(HighScores).GetField("mutex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lScores))
+                    lock (typeof(HighScores).GetField("mScoreListsMutex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lScores))
                     {
                         lScores.AddHighScore("Eve", 5, 0);
                         Thread.Sleep(400);

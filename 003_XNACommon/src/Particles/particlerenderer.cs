@@ -45,7 +45,7 @@ namespace XNACommon.Particles
 		public float 	row;
 		public float 	col;
 
-		public float lrFriction;
+		public float mrFriction;
 
 		public Vector3 mGravity;
 	}
@@ -109,28 +109,28 @@ namespace XNACommon.Particles
 		{
 			switch (type)
 			{
-				case (0):
+				case 0:
 				{
 					particles[Particle].row = 0F;
 					particles[Particle].col = 0F;
 					break;
 				}
 
-				case (1):
+				case 1:
 				{
 					particles[Particle].row = 0F;
 					particles[Particle].col = 1F;
 					break;
 				}
 
-				case (2):
+				case 2:
 				{
 					particles[Particle].row = 1F;
 					particles[Particle].col = 0F;
 					break;
 				}
 
-				case (3):
+				case 3:
 				{
 					particles[Particle].row = 1F;
 					particles[Particle].col = 1F;
@@ -155,7 +155,7 @@ namespace XNACommon.Particles
 		
 		public void			SetFriction(float lrFriction)
 		{
-			particles[mnLastParticleMade].lrFriction = lrFriction;
+			particles[mnLastParticleMade].mrFriction = lrFriction;
 		}		
 		
 		
@@ -236,7 +236,7 @@ namespace XNACommon.Particles
 					particles[lnParticle].alpha = 255f;
 					particles[lnParticle].alphadelta = alphadelta;
 
-					particles[lnParticle].lrFriction = 1F;
+					particles[lnParticle].mrFriction = 1F;
 
 					particles[lnParticle].mGravity = new Vector3(0F);
 
@@ -300,12 +300,12 @@ namespace XNACommon.Particles
 							if (particles[i].pos.Y<particles[i].minY) {
 								particles[i].pos.Y = particles[i].minY;
 								particles[i].posdelta.Y = -particles[i].posdelta.Y;
-								particles[i].posdelta.Y *= (float)0.5;
+								particles[i].posdelta.Y *= 0.5f;
 							}
 						}
 							
 							
-       						particles[i].posdelta *= particles[i].lrFriction;
+       						particles[i].posdelta *= particles[i].mrFriction;
        						
 							particles[i].posdelta += particles[i].mGravity * lrStep;
 							
