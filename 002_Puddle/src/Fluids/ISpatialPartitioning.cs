@@ -29,7 +29,7 @@ namespace Puddle.Fluids
         #region Variables
 
         // Linked list of objects into the grid to optimize spatial search
-        private Dictionary<HashGrid<T>.Key, ICollection<T>> hash;
+        private Dictionary<Key, ICollection<T>> hash;
 
         public float gridSize;
 

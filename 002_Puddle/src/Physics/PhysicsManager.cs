@@ -32,7 +32,7 @@ namespace Puddle.Physics
 
         private PhysicsSimulator physics;
         private ParticleSystem fluids;
-        private FarseerGames.FarseerPhysics.Collisions.AABB aabb;
+        private AABB aabb;
 
         private float tiltAngle;
 
@@ -174,7 +174,7 @@ namespace Puddle.Physics
             fluidsGravityForce.Direction = localGravity;
 
             // Update physics
-            physics.Update((float)GameTime.ElapsedGameTime.TotalSeconds);
+            physics.Update(elapsed);
 
             // Update fluids AABB for optimizations
             Vector2 fluidsMin = new Vector2() { X = float.MaxValue, Y = float.MaxValue };
@@ -336,7 +336,7 @@ namespace Puddle.Physics
             public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
             {
                 if (destinationType == typeof(string) && value is PhysicsManager)
-                    return string.Format("Edit physics properties");
+                    return "Edit physics properties";
 
                 return base.ConvertTo(context, culture, value, destinationType);
             }

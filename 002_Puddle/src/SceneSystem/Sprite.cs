@@ -199,7 +199,7 @@ namespace Puddle.SceneSystem
         }
         public void Update(GameTime GameTime)
         {
-            timer += (Single)GameTime.ElapsedGameTime.TotalSeconds;
+            timer += (float)GameTime.ElapsedGameTime.TotalSeconds;
             while (timer >= (1 / FrameRate))
             {
                 currentFrame = (currentFrame + 1) % Math.Max(1, Frames);

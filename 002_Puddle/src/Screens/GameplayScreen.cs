@@ -284,7 +284,7 @@ namespace Puddle.Screens
                     if (scene.EndZones.Count > 0 && scene.PhysicsManager.Fluids.Particles.Count > 0)
                     {
                         var endRatio = scene.EndZones.Select(i => i.SceneObject.Collisions.Sum( (C) => { return C.IsEndZone ? C.EndRatio : 0.0f; } )).Sum();
-                        var progressRatio = ((float)particles.Count() / (float)scene.PhysicsManager.Fluids.Particles.Count);
+                        var progressRatio = (float)particles.Count() / scene.PhysicsManager.Fluids.Particles.Count;
 
                         infos += String.Format("Total End Ratio: {0}\n", endRatio);
                         infos += String.Format("Current Ratio: {0}\n", progressRatio);
@@ -323,7 +323,7 @@ namespace Puddle.Screens
                                         }
                                     }
 
-                                    var zoneRatio = (float)inside / (float)scene.PhysicsManager.Fluids.Particles.Count;
+                                    var zoneRatio = (float)inside / scene.PhysicsManager.Fluids.Particles.Count;
 
                                     if( zoneRatio >= col.EndRatio )
                                         successZones++;
@@ -339,7 +339,7 @@ namespace Puddle.Screens
                                     successCount++;
                             }
 
-                            var currentFinishedRatio = (float)totalParticles / (float)scene.PhysicsManager.Fluids.Particles.Count;
+                            var currentFinishedRatio = (float)totalParticles / scene.PhysicsManager.Fluids.Particles.Count;
 
                             // Envia Progress para SoundManager
                             if (particlesFinished < totalParticles)
@@ -441,8 +441,7 @@ namespace Puddle.Screens
                 float tilt = 0.0f;
                 if( gamepadState.IsConnected )
                 {
-                    GamePadTriggers triggers = gamepadState.Triggers;
-                    tilt = triggers.Right - gamepadState.Triggers.Left;
+                    tilt = gamepadState.Triggers.Right - gamepadState.Triggers.Left;
                 }
                 else
                 {
@@ -506,13 +505,13 @@ namespace Puddle.Screens
             // Fundo preto semi-transparente em cima de tudo. Aplica o efeito de fading no final da fase
             float ratio = fadeTimer / fadeDelay;
             ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None, LetterBoxComponent.Matrix);
-            ScreenManager.SpriteBatch.Draw(pixel, Vector2.Zero, null, new Color(Color.Black, ratio * 0.5f), 0, Vector2.Zero, new Vector2(1280, 720), SpriteEffects.None, 1.0f);
+            ScreenManager.SpriteBatch.Draw(pixel, Vector2.Zero, null, new Color(Color.Black, ratio * 0.5f), 0, Vector2.Zero, new Vector2(LetterBoxComponent.VirtualWidth, LetterBoxComponent.VirtualHeight), SpriteEffects.None, 1.0f);
 
             if (gameState == GameState.Finished)
-                ScreenManager.SpriteBatch.Draw(feedbackVictory, new Vector2(1280, 720) * 0.5f, null, new Color(Color.White, ((ratio < 0.5f) ? ratio / 0.5f : 1.0f)), 0, new Vector2(feedbackVictory.Width, feedbackVictory.Height) * 0.5f, 1.0f, SpriteEffects.None, 0);
+                ScreenManager.SpriteBatch.Draw(feedbackVictory, new Vector2(LetterBoxComponent.VirtualWidth, LetterBoxComponent.VirtualHeight) * 0.5f, null, new Color(Color.White, ((ratio < 0.5f) ? ratio / 0.5f : 1.0f)), 0, new Vector2(feedbackVictory.Width, feedbackVictory.Height) * 0.5f, 1.0f, SpriteEffects.None, 0);
 
             if (gameState == GameState.GameOver)
-                ScreenManager.SpriteBatch.Draw(feedbackGameOver, new Vector2(1280, 720) * 0.5f, null, new Color(Color.White, ((ratio < 0.5f) ? ratio / 0.5f : 1.0f)), 0, new Vector2(feedbackGameOver.Width, feedbackGameOver.Height) * 0.5f, 1.0f, SpriteEffects.None, 0);
+                ScreenManager.SpriteBatch.Draw(feedbackGameOver, new Vector2(LetterBoxComponent.VirtualWidth, LetterBoxComponent.VirtualHeight) * 0.5f, null, new Color(Color.White, ((ratio < 0.5f) ? ratio / 0.5f : 1.0f)), 0, new Vector2(feedbackGameOver.Width, feedbackGameOver.Height) * 0.5f, 1.0f, SpriteEffects.None, 0);
 
             if (fadeTimer >= fadeDelay)
                 ScreenManager.SpriteBatch.Draw(feedbackPressButton, new Vector2(1280, 1080) * 0.5f, null, Color.White, 0, new Vector2(feedbackPressButton.Width, feedbackPressButton.Height) * 0.5f, 1.0f, SpriteEffects.None, 0);

@@ -156,8 +156,7 @@ namespace Puddle.SoundSystem
             if (KillingType == KillingType.Unknown)
                 return;
 
-            string cue = "Kill" + KillingType.ToString();
-            soundBank.PlayCue(cue);
+            soundBank.PlayCue("Kill" + KillingType.ToString());
         }
 
         public void PlayProgress(float Progress)
